@@ -1,0 +1,118 @@
+// Stand-in for the DAQ-2500X module: its information and configuration objects (see Hsi.cs).
+using System.Collections.Generic;
+
+namespace hsi
+{
+    internal class DaqInfo : IDaqInfo, IDaqAnalogChannelsInfo, IDaqDioInfo
+    {
+        private readonly IDaqAnalogChannelInfo channel = new ChannelInfo();
+        public DaqInfo(string serial) { SerialString = serial; }
+        public string SerialString { get; private set; }
+        public string Type { get { return "DAQ-2500X"; } }
+        public int SamplePeriodResolution { get { return 1000; } }
+        public int SamplePeriodMin { get { return 10000; } }
+        public int SamplePeriodMax { get { return 1000000000; } }
+        public int TimeSlotsCount { get { return SimDaq.Slots; } }
+        public int BufferSize { get { return 1 << 20; } }
+        public IDaqAnalogChannelsInfo AnalogChannels { get { return this; } }
+        public IDaqDioInfo Dio { get { return this; } }
+        int IDaqAnalogChannelsInfo.Count { get { return SimDaq.Channels; } }
+        int IDaqDioInfo.Count { get { return SimDaq.DioLines; } }
+        public IDaqAnalogChannelInfo this[int index] { get { return channel; } }
+
+        private class ChannelInfo : IDaqAnalogChannelInfo, IDaqGainsInfo
+        {
+            public int InputsCount { get { return SimDaq.Inputs; } }
+            public bool IsBipolar { get { return true; } }
+            public double VoltageMax { get { return SimDaq.VoltageMax; } }
+            public bool IsFilterPresent { get { return true; } }
+            public IDaqGainsInfo Gains { get { return this; } }
+            public int Count { get { return SimDaq.GainValues.Length; } }
+            public IDaqGainInfo this[int index] { get { return new GainInfo(SimDaq.GainValues[index]); } }
+        }
+
+        private class GainInfo : IDaqGainInfo
+        {
+            public GainInfo(int value) { Value = value; }
+            public int Value { get; private set; }
+            public double Offset { get { return -SimDaq.VoltageMax / Value; } }
+            public double Multiplier { get { return 2 * SimDaq.VoltageMax / 65536.0 / Value; } }
+        }
+    }
+
+    internal class DaqConfig : hsi2.IDaqConfig2, IDaqDeviceConfig, IDaqAnalogChannelsConfig
+    {
+        private readonly List<DaqChannelConfig> channels = new List<DaqChannelConfig>();
+        internal readonly DioConfig DioConfig = new DioConfig();
+
+        public DaqConfig()
+        {
+            SamplePeriod = 100000;
+            AcquisitionCyclesCount = 100;
+            for (int ch = 0; ch < SimDaq.Channels; ch++)
+                channels.Add(new DaqChannelConfig());
+        }
+
+        public int SamplePeriod { get; set; }
+        public int AcquisitionMode { get; set; }
+        DaqAcquisitionMode IDaqDeviceConfig.AcquisitionMode
+        {
+            get { return (DaqAcquisitionMode)AcquisitionMode; }
+            set { AcquisitionMode = (int)value; }
+        }
+        public int AcquisitionCyclesCount { get; set; }
+        public IDaqDioConfig Dio { get { return DioConfig; } }
+        public hsi2.IDaqDioConfig2 Dio2 { get { return DioConfig; } }
+        public IDaqAnalogChannelsConfig AnalogChannels { get { return this; } }
+        public int Count { get { return channels.Count; } }
+        public IDaqAnalogChannelConfig this[int index] { get { return channels[index]; } }
+        internal DaqChannelConfig Channel(int index) { return channels[index]; }
+
+        /// <summary>A snapshot, so an acquisition keeps the set-up it started with.</summary>
+        internal DaqConfig Copy()
+        {
+            DaqConfig c = new DaqConfig();
+            c.SamplePeriod = SamplePeriod;
+            c.AcquisitionMode = AcquisitionMode;
+            c.AcquisitionCyclesCount = AcquisitionCyclesCount;
+            c.DioConfig.InputEnable = DioConfig.InputEnable;
+            for (int ch = 0; ch < channels.Count; ch++)
+            {
+                DaqChannelConfig from = channels[ch], to = c.channels[ch];
+                to.Mode = from.Mode;
+                to.GainSetting = from.GainSetting;
+                to.Filter = from.Filter;
+                for (int ts = 0; ts < SimDaq.Slots; ts++)
+                    to.TimeSlots[ts].Input = from.TimeSlots[ts].Input;
+            }
+            return c;
+        }
+    }
+
+    internal class DaqChannelConfig : IDaqAnalogChannelConfig, IDaqTimeSlotsConfig
+    {
+        private readonly SlotConfig[] slots = { new SlotConfig(), new SlotConfig(), new SlotConfig(), new SlotConfig() };
+        public DaqChannelConfig() { Mode = DaqAnalogChannelMode.SingleEnded; }
+        public DaqAnalogChannelMode Mode { get; set; }
+        public int GainSetting { get; set; }
+        public bool Filter { get; set; }
+        public IDaqTimeSlotsConfig TimeSlots { get { return this; } }
+        public int Count { get { return slots.Length; } }
+        public IDaqTimeSlotConfig this[int index] { get { return slots[index]; } }
+
+        private class SlotConfig : IDaqTimeSlotConfig { public int Input { get; set; } }
+    }
+
+    internal class DioConfig : hsi2.IDaqDioConfig2
+    {
+        private readonly BitConfig[] bits = new BitConfig[SimDaq.DioLines];
+        public DioConfig() { for (int i = 0; i < bits.Length; i++) bits[i] = new BitConfig(); }
+        public bool InputEnable { get; set; }
+        public int Count { get { return bits.Length; } }
+        public IDaqDioBitConfig this[int index] { get { return bits[index]; } }
+        public byte AcquisitionOutput2 { get; set; }
+        public bool AcquisitionOutputEnabled2 { get; set; }
+
+        private class BitConfig : IDaqDioBitConfig { public bool Output { get; set; } }
+    }
+}

@@ -1,0 +1,22 @@
+#!/usr/bin/env bash
+# Builds every part and runs the tests under Mono and Xvfb; ends with "N passed, N failed".
+set -uo pipefail
+cd "$(dirname "$0")"
+dotnet build Modules.slnx -nologo -v q || exit 1
+runner="$(dotnet nuget locals global-packages -l | sed "s/^global-packages: //")xunit.runner.console/2.9.3/tools/net472"
+out=tests/bin/Debug/net48
+export MONO_IOMAP=all
+xvfb-run -a mono "$runner/xunit.console.exe" "$out/Tests.dll" -noshadow -xml "$out/results.xml" "$@"
+status=$?
+if [ -f "$out/results.xml" ]; then
+  total=$(grep -o 'total="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
+  failed=$(grep -o 'failed="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
+  errors=$(grep -o 'errors="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
+  skipped=$(grep -o 'skipped="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
+  failed=$((failed + errors))
+  echo "$((total - failed - skipped)) passed, $failed failed"
+else
+  echo "0 passed, 1 failed"
+  status=1
+fi
+exit $status

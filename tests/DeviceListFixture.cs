@@ -1,0 +1,58 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Stubs;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Test helper: a device list of a test's own (SIM_DEVICES), and running a program as a user does.</summary>
+    public sealed class DeviceList : IDisposable
+    {
+        public readonly string Path = System.IO.Path.GetTempFileName();
+        private readonly string before = Environment.GetEnvironmentVariable(SimDevices.PathVariable);
+
+        public DeviceList(params string[] lines)
+        {
+            Write(lines);
+            Environment.SetEnvironmentVariable(SimDevices.PathVariable, Path);
+        }
+
+        public void Write(params string[] lines) { File.WriteAllLines(Path, lines); }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(SimDevices.PathVariable, before);
+            File.Delete(Path);
+        }
+
+        /// <summary>Runs a program of the build under Mono with this list, types the input, returns what it printed.</summary>
+        public string Run(string exe, string input)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                WorkingDirectory = System.IO.Path.GetDirectoryName(exe)
+            };
+            psi.EnvironmentVariables[SimDevices.PathVariable] = Path;
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (Process p = Process.Start(psi))
+            {
+                p.StandardInput.Write(input);
+                p.StandardInput.Close();
+                string output = p.StandardOutput.ReadToEnd();
+                if (!p.WaitForExit(60000))
+                    p.Kill();
+                return output;
+            }
+        }
+
+        public static string BuildFile(string name)
+        {
+            return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+        }
+    }
+}
