@@ -69,11 +69,30 @@ namespace Modules
 
         public IUsbDev NextFiberByteDevice(IUsbDev targetDevice)
         {
-            return null;
+            return NearFiberByteDevice(targetDevice, 1);
         }
         
         public IUsbDev PrevFiberByteDevice(IUsbDev targetDevice)
         {
+            return NearFiberByteDevice(targetDevice, -1);
+        }
+
+        /// <summary>
+        /// The nearest device after (step 1) or before (step -1) the target in tree order that
+        /// holds a module panel; null when there is none.
+        /// </summary>
+        private IUsbDev NearFiberByteDevice(IUsbDev targetDevice, int step)
+        {
+            if (fbUsbDevList == null)
+                return null;
+            int i = fbUsbDevList.IndexOf(targetDevice);
+            if (i < 0)
+                return null;
+            for (i += step; i >= 0 && i < fbUsbDevList.Count; i += step)
+            {
+                if (fbUsbDevList[i].RefObject() is module_base)
+                    return fbUsbDevList[i];
+            }
             return null;
         }
 

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Com.Ixtabex.MessageForm;
+using Com.Ixtabex;
 using System.Xml;
 
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ixtabex_com.sync;
 using ixtabex_com.trimble;
 
 namespace Modules.MasterHub.Gps
