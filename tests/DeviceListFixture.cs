@@ -50,6 +50,18 @@ namespace Tests
             }
         }
 
+        /// <summary>Runs the WinForms message loop until done() or the time is up.</summary>
+        public static bool Pump(Func<bool> done, int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!done() && DateTime.Now < end)
+            {
+                System.Windows.Forms.Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return done();
+        }
+
         public static string BuildFile(string name)
         {
             return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);

@@ -12,17 +12,6 @@ namespace Tests
     /// <summary>The USB tree control as MainForm hosts it, on the simulated bus.</summary>
     public class UsbDeviceTreeTest
     {
-        private static bool Pump(Func<bool> done, int seconds)
-        {
-            DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!done() && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            return done();
-        }
-
         [Fact]
         public void TreeShowsTheBusAndFollowsPlugging()
         {
@@ -38,7 +27,7 @@ namespace Tests
                 host.Show();
                 tree.Init(new MessageForm.MessageDelegate((s, m) => { }));
 
-                Assert.True(Pump(() => added.Count == 3, 20), "added: " + string.Join(",", added));
+                Assert.True(DeviceList.Pump(() => added.Count == 3, 20), "added: " + string.Join(",", added));
                 Assert.Equal(new[] { "DQ0007/FB13", "LG0007/FB12", "MH0007GS/FB11" }, added.OrderBy(a => a));
                 // root hub -> master hub -> the modules on its ports
                 TreeNode root = tree.Controls.OfType<TreeView>().Single().Nodes.Cast<TreeNode>().Single();
@@ -58,10 +47,10 @@ namespace Tests
                 Assert.Null(tree.PrevFiberByteDevice(first));
 
                 list.Write(all[0], all[1]);
-                Assert.True(Pump(() => deleted.Contains("DQ0007"), 20), "no NodeDeleted");
+                Assert.True(DeviceList.Pump(() => deleted.Contains("DQ0007"), 20), "no NodeDeleted");
                 added.Clear();
                 list.Write(all);
-                Assert.True(Pump(() => added.Contains("DQ0007/FB13"), 20), "no NodeAdded after plugging back");
+                Assert.True(DeviceList.Pump(() => added.Contains("DQ0007/FB13"), 20), "no NodeAdded after plugging back");
             }
         }
 

@@ -9,11 +9,8 @@ using Microsoft.Win32;
 using System.IO;
 using System.Xml.Serialization;
 
-using FbUsbTree;
+using static Modules.FbUsbTree;
 using Com.Ixtabex;
-using ixtabex_com.usb.dotnet;
-using ixtabex_com.fx2.dotnet;
-using ixtabex_com.sync.dotnet;
 
 
 
@@ -1153,7 +1150,7 @@ namespace Modules.MasterHub
             this.debugSofCntrMaxEdit.Tag = 0x0u;
             this.debugSofCntrMaxEdit.Text = "0x" + ((UInt32)this.debugSofCntrMaxEdit.Tag).ToString("X6");
             this.debugSofCntrMaxDEdit.Text = ((UInt32)this.debugSofCntrMaxEdit.Tag).ToString();
-            this.debugSofCntrMinDateEdit.Text = "";
+            this.debugSofCntrMaxDateEdit.Text = "";
             this.debugSofCntrMaxTimeEdit.Text = "";
 
             this.debugSofCntrMinEdit.Tag = 0xFFFFFFFFu;
