@@ -30,15 +30,8 @@ namespace Tests
         /// <summary>Runs a program of the build under Mono with this list, types the input, returns what it printed.</summary>
         public string Run(string exe, string input)
         {
-            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                WorkingDirectory = System.IO.Path.GetDirectoryName(exe)
-            };
-            psi.EnvironmentVariables[SimDevices.PathVariable] = Path;
-            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            ProcessStartInfo psi = Program(exe, "");
+            psi.RedirectStandardInput = true;
             using (Process p = Process.Start(psi))
             {
                 p.StandardInput.Write(input);
@@ -48,6 +41,20 @@ namespace Tests
                     p.Kill();
                 return output;
             }
+        }
+
+        /// <summary>How to start a program of the build under Mono with this list, its output redirected.</summary>
+        public ProcessStartInfo Program(string exe, string arguments)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\" " + arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = System.IO.Path.GetDirectoryName(exe)
+            };
+            psi.EnvironmentVariables[SimDevices.PathVariable] = Path;
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            return psi;
         }
 
         /// <summary>Runs the WinForms message loop until done() or the time is up.</summary>

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using Stubs;
 using Xunit;
 
 namespace Tests
@@ -34,12 +33,7 @@ namespace Tests
         {
             using (DeviceList list = new DeviceList("MH0052GS FB11 - 1"))
             {
-                ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + DeviceList.BuildFile("UsbTreeExample.exe") + "\" --watch")
-                {
-                    UseShellExecute = false,
-                    RedirectStandardOutput = true
-                };
-                psi.EnvironmentVariables[SimDevices.PathVariable] = list.Path;
+                ProcessStartInfo psi = list.Program(DeviceList.BuildFile("UsbTreeExample.exe"), "--watch");
                 StringBuilder output = new StringBuilder();
                 using (Process p = Process.Start(psi))
                 {

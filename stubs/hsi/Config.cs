@@ -28,15 +28,16 @@ namespace hsi
             public bool IsFilterPresent { get { return true; } }
             public IDaqGainsInfo Gains { get { return this; } }
             public int Count { get { return SimDaq.GainValues.Length; } }
-            public IDaqGainInfo this[int index] { get { return new GainInfo(SimDaq.GainValues[index]); } }
+            public IDaqGainInfo this[int index] { get { return new GainInfo(index); } }
         }
 
         private class GainInfo : IDaqGainInfo
         {
-            public GainInfo(int value) { Value = value; }
-            public int Value { get; private set; }
-            public double Offset { get { return -SimDaq.VoltageMax / Value; } }
-            public double Multiplier { get { return 2 * SimDaq.VoltageMax / 65536.0 / Value; } }
+            private readonly int setting;
+            public GainInfo(int setting) { this.setting = setting; }
+            public int Value { get { return SimDaq.GainValues[setting]; } }
+            public double Offset { get { return SimDaq.Offset(setting); } }
+            public double Multiplier { get { return SimDaq.Multiplier(setting); } }
         }
     }
 
@@ -67,6 +68,16 @@ namespace hsi
         public int Count { get { return channels.Count; } }
         public IDaqAnalogChannelConfig this[int index] { get { return channels[index]; } }
         internal DaqChannelConfig Channel(int index) { return channels[index]; }
+
+        /// <summary>Numbers of the channels that are not disabled, ascending: the order of their words in a record.</summary>
+        internal List<int> EnabledChannels()
+        {
+            List<int> enabled = new List<int>();
+            for (int ch = 0; ch < channels.Count; ch++)
+                if (channels[ch].Mode != DaqAnalogChannelMode.Disabled)
+                    enabled.Add(ch);
+            return enabled;
+        }
 
         /// <summary>A snapshot, so an acquisition keeps the set-up it started with.</summary>
         internal DaqConfig Copy()

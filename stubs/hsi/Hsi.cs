@@ -6,7 +6,6 @@
 // is kept, with one value where they mean the same.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Stubs;
 

@@ -41,7 +41,7 @@ namespace hsi
                 return 0;
             if (stopped)
                 return stopRecords;
-            long made = (long)(clock.Elapsed.Ticks * 100.0 / running.SamplePeriod);
+            long made = ClockRecords(running.SamplePeriod);
             if (running.AcquisitionMode == 1 && made >= running.AcquisitionCyclesCount)
             {
                 made = running.AcquisitionCyclesCount;
@@ -100,9 +100,14 @@ namespace hsi
 
         public IDaqAcquisitionCycleData GetCurrentData()
         {
-            double t = clock.Elapsed.TotalSeconds;
             DaqConfig c = config.Copy();
-            return new CycleData(c, (long)(t * 1e9 / c.SamplePeriod));
+            return new CycleData(c, ClockRecords(c.SamplePeriod));
+        }
+
+        /// <summary>Records the clock has made since Start at this sample period (ns).</summary>
+        private long ClockRecords(int samplePeriod)
+        {
+            return (long)(clock.Elapsed.Ticks * 100.0 / samplePeriod);
         }
 
         public double[] GetCurrentCalibration()
@@ -110,9 +115,9 @@ namespace hsi
             double[] cal = new double[2 * Channels];
             for (int ch = 0; ch < Channels; ch++)
             {
-                int gain = GainValues[config.Channel(ch).GainSetting];
-                cal[2 * ch] = 2 * VoltageMax / 65536.0 / gain;
-                cal[2 * ch + 1] = -VoltageMax / gain;
+                int gainSetting = config.Channel(ch).GainSetting;
+                cal[2 * ch] = Multiplier(gainSetting);
+                cal[2 * ch + 1] = Offset(gainSetting);
             }
             return cal;
         }
@@ -121,8 +126,7 @@ namespace hsi
         {
             lock (sync)
             {
-                stopRecords = RecordsMade();
-                stopped = true;
+                Stop(null);
                 config = new DaqConfig();
             }
         }
@@ -136,11 +140,16 @@ namespace hsi
             return (input + 1) * Math.Sin(2 * Math.PI * 1000.0 * (channel + 1) * seconds);
         }
 
-        /// <summary>The raw 16-bit reading of a voltage at a gain, clipped to the range.</summary>
-        internal static ushort Raw(double volts, int gainSetting)
+        /// <summary>Volts per raw count at a gain setting: volts = raw * Multiplier + Offset.</summary>
+        internal static double Multiplier(int gainSetting) { return 2 * VoltageMax / 65536.0 / GainValues[gainSetting]; }
+        internal static double Offset(int gainSetting) { return -VoltageMax / GainValues[gainSetting]; }
+
+        /// <summary>The raw 16-bit reading of a channel in a slot of a record, clipped to the range.</summary>
+        internal static ushort Reading(DaqConfig c, int channel, long record, int slot)
         {
-            int gain = GainValues[gainSetting];
-            double raw = (volts + VoltageMax / gain) / (2 * VoltageMax / 65536.0 / gain);
+            DaqChannelConfig cc = c.Channel(channel);
+            double volts = Signal(channel, cc.TimeSlots[slot].Input, SlotTime(c, record, slot));
+            double raw = (volts - Offset(cc.GainSetting)) / Multiplier(cc.GainSetting);
             return (ushort)Math.Max(0, Math.Min(65535, Math.Round(raw)));
         }
 
@@ -157,7 +166,7 @@ namespace hsi
     {
         private readonly DaqConfig c;
         private readonly long first;
-        private readonly List<int> enabled = new List<int>();
+        private readonly List<int> enabled;
         private readonly DateTime date;
 
         public DaqData(DaqConfig c, long first, int count, DateTime date)
@@ -166,9 +175,7 @@ namespace hsi
             this.first = first;
             Count = count;
             this.date = date;
-            for (int ch = 0; ch < SimDaq.Channels; ch++)
-                if (c.Channel(ch).Mode != DaqAnalogChannelMode.Disabled)
-                    enabled.Add(ch);
+            enabled = c.EnabledChannels();
         }
 
         public int Count { get; private set; }
@@ -194,12 +201,8 @@ namespace hsi
                 for (int ts = 0; ts < SimDaq.Slots; ts++)
                 {
                     int w = b + 2 + (enabled.Count + dio) * ts;
-                    double t = SimDaq.SlotTime(c, record, ts);
                     for (int k = 0; k < enabled.Count; k++)
-                    {
-                        DaqChannelConfig ch = c.Channel(enabled[k]);
-                        raw[w + k] = SimDaq.Raw(SimDaq.Signal(enabled[k], ch.TimeSlots[ts].Input, t), ch.GainSetting);
-                    }
+                        raw[w + k] = SimDaq.Reading(c, enabled[k], record, ts);
                     if (dio == 1)
                         raw[w + enabled.Count] = SimDaq.DigitalWord(record);
                 }
@@ -222,13 +225,8 @@ namespace hsi
             private readonly bool[] digital;
             public SlotData(DaqConfig c, long record, int slot)
             {
-                double t = SimDaq.SlotTime(c, record, slot);
-                for (int ch = 0; ch < SimDaq.Channels; ch++)
-                {
-                    DaqChannelConfig cc = c.Channel(ch);
-                    if (cc.Mode != DaqAnalogChannelMode.Disabled)
-                        values.Add(SimDaq.Raw(SimDaq.Signal(ch, cc.TimeSlots[slot].Input, t), cc.GainSetting));
-                }
+                foreach (int ch in c.EnabledChannels())
+                    values.Add(SimDaq.Reading(c, ch, record, slot));
                 if (c.DioConfig.InputEnable)
                 {
                     digital = new bool[SimDaq.DioLines];

@@ -19,7 +19,8 @@ namespace ixtabex_com.sync
         /// <summary>GPS - UTC, seconds.</summary>
         public const short UtcOffset = 18;
         private const int MaxSecondsPerRead = 10;   // a late read gets only the latest seconds
-        private const byte DLE = 0x10, ETX = 0x03;
+        // TSIP framing and packet codes, as the protocol library reads them.
+        private const byte DLE = ixtabex_com.trimble.SystemClass.DLE, ETX = ixtabex_com.trimble.SystemClass.ETX;
         private static readonly global::System.DateTime GpsEpoch = new global::System.DateTime(1980, 1, 6, 0, 0, 0, global::System.DateTimeKind.Utc);
 
         private readonly string serial;
@@ -75,8 +76,8 @@ namespace ixtabex_com.sync
             for (long s = global::System.Math.Max(lastSecond + 1, now - MaxSecondsPerRead + 1); s <= now; s++)
             {
                 global::System.DateTime utc = new global::System.DateTime(s * global::System.TimeSpan.TicksPerSecond, global::System.DateTimeKind.Utc);
-                Frame(stream, 0x8F, Packet8FAB(utc));
-                Frame(stream, 0x8F, Packet8FAC(utc));
+                Frame(stream, ixtabex_com.trimble.SystemClass.Id8F, Packet8FAB(utc));
+                Frame(stream, ixtabex_com.trimble.SystemClass.Id8F, Packet8FAC(utc));
             }
             lastSecond = now;
             return stream.ToArray();
@@ -94,7 +95,7 @@ namespace ixtabex_com.sync
             global::System.DateTime gps = utc.AddSeconds(UtcOffset);
             long gpsSeconds = (long)(gps - GpsEpoch).TotalSeconds;
             List<byte> p = new List<byte>();
-            p.Add(0xAB);
+            p.Add(ixtabex_com.trimble.SystemClass.SubAB);
             Put32(p, (uint)(gpsSeconds % 604800));
             Put16(p, (ushort)(gpsSeconds / 604800));
             Put16(p, (ushort)UtcOffset);
@@ -114,7 +115,7 @@ namespace ixtabex_com.sync
         {
             double t = (utc - GpsEpoch).TotalSeconds;
             List<byte> p = new List<byte>();
-            p.Add(0xAC);
+            p.Add(ixtabex_com.trimble.SystemClass.SubAC);
             p.Add(7);                                   // receiver mode: overdetermined clock
             p.Add(0);                                   // disciplining mode: normal
             p.Add(100);                                 // self-survey progress, %

@@ -63,7 +63,7 @@ namespace fiberbyte_com.usb
     /// <summary>One device or hub of the simulated bus, with the nodes on its ports.</summary>
     internal class SimNode
     {
-        public const ushort VidMaker = 0x0ED5, PidMasterHub = 0xFB11;
+        public const ushort VidMaker = 0x0ED5;
         public const ushort VidHubChip = 0x0424, PidHubChip = 0x2514;
         private const int MinPorts = 4;
 
@@ -155,7 +155,7 @@ namespace fiberbyte_com.usb
                     Key = d.Serial, Serial = d.Serial, Vid = SimNode.VidMaker, Pid = (ushort)d.Pid,
                     Description = SimNode.Name(d.Pid)
                 };
-                if (d.Pid != SimNode.PidMasterHub)
+                if (d.Pid != ixtabex_com.sync.SimMasterHub.ProductId)
                 {
                     if (hub.Plug(d.Port, function))
                         Nodes.Add(function);
