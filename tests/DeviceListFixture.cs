@@ -1,7 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Modules;
 using Stubs;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -69,9 +75,91 @@ namespace Tests
             return done();
         }
 
+        /// <summary>Shows the tree of the list in a window and sets up the panel of the device of this
+        /// product id, as MainForm's NodeAdded does.</summary>
+        public static T ModulePanel<T>(Form host, List<string> messages, int pid) where T : module_base, new()
+        {
+            ixtabex_com.sync.ISystem syncSystem = new ixtabex_com.sync.System();
+            FbUsbTree tree = new FbUsbTree();
+            T panel = null;
+            tree.FiberbyteNodeAdded += (s, dev) =>
+            {
+                if (dev.Pid() != pid || dev.ConnSpeed() != 2)
+                    return;
+                T newMod = new T();
+                newMod.Dock = DockStyle.Fill;
+                dev.SetText(dev.SerialNum());
+                newMod.Text = dev.SerialNum();
+                if (newMod.SetUp(syncSystem, dev, (o, m) => messages.Add(m), (module_base.ModChangedDelegate)(m => { })))
+                {
+                    dev.SetRefObject(newMod);
+                    panel = newMod;
+                }
+            };
+            host.Controls.Add(tree);
+            host.Show();
+            tree.Init((o, m) => messages.Add(m));
+            Assert.True(Pump(() => panel != null, 20), "no panel: " + string.Join(" | ", messages));
+            host.Controls.Add(panel);
+            panel.BringToFront();
+            return panel;
+        }
+
         public static string BuildFile(string name)
         {
             return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+        }
+    }
+
+    /// <summary>
+    /// Test helper: answers the modal dialogs and message boxes that the code opens, as the user
+    /// would, while it runs. Each dialog is handed once to answer, with its message (a message box's
+    /// text, else the title); Seen lists them.
+    /// </summary>
+    public sealed class Dialogs : IDisposable
+    {
+        public readonly List<string> Seen = new List<string>();
+        private readonly Timer timer = new Timer();
+        private readonly HashSet<Form> handled = new HashSet<Form>();
+
+        public Dialogs(Action<Form, string> answer)
+        {
+            timer.Interval = 50;
+            timer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible && !handled.Contains(f));
+                if (dialog == null)
+                    return;
+                handled.Add(dialog);
+                FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                string message = text != null ? (string)text.GetValue(dialog) : dialog.Text;
+                Seen.Add(message);
+                answer(dialog, message);
+            };
+            timer.Start();
+        }
+
+        /// <summary>Presses the dialog's button of this text.</summary>
+        public static void Press(Control dialog, string buttonText)
+        {
+            Button button = All(dialog).OfType<Button>().First(b => b.Text == buttonText);
+            button.PerformClick();
+        }
+
+        public static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control inner in All(c))
+                    yield return inner;
+            }
+        }
+
+        public void Dispose()
+        {
+            timer.Stop();
+            timer.Dispose();
         }
     }
 }

@@ -15,32 +15,9 @@ namespace Tests
     /// <summary>The Master Hub panel, made as MainForm makes it when the tree reports a hub.</summary>
     public class MasterHubTest
     {
-        /// <summary>Shows the tree of the list in a window and sets up the panel of the hub (MainForm's NodeAdded, case 0xFB11).</summary>
         private static module_master_hub HubPanel(Form host, List<string> messages)
         {
-            ISystem syncSystem = new ixtabex_com.sync.System();
-            FbUsbTree tree = new FbUsbTree();
-            module_master_hub panel = null;
-            tree.FiberbyteNodeAdded += (s, dev) =>
-            {
-                if (dev.Pid() != 0xFB11 || dev.ConnSpeed() != 2)
-                    return;
-                module_master_hub newMod = new module_master_hub();
-                newMod.Dock = DockStyle.Fill;
-                dev.SetText(dev.SerialNum());
-                if (newMod.SetUp(syncSystem, dev, (o, m) => messages.Add(m), (module_base.ModChangedDelegate)(m => { })))
-                {
-                    dev.SetRefObject(newMod);
-                    panel = newMod;
-                }
-            };
-            host.Controls.Add(tree);
-            host.Show();
-            tree.Init((o, m) => messages.Add(m));
-            Assert.True(DeviceList.Pump(() => panel != null, 20), "no hub panel: " + string.Join(" | ", messages));
-            host.Controls.Add(panel);
-            panel.BringToFront();
-            return panel;
+            return DeviceList.ModulePanel<module_master_hub>(host, messages, 0xFB11);
         }
 
         private static T Find<T>(Control panel, string name) where T : Control

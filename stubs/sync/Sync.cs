@@ -10,7 +10,7 @@ namespace ixtabex_com.sync
 
     public interface ISystem
     {
-        /// <summary>The device object for a serial: IMasterHub for a Master Hub.</summary>
+        /// <summary>The device object for a serial: IMasterHub for a Master Hub, ILegato for a Legato.</summary>
         object Create(string serialNumber);
     }
 
@@ -44,6 +44,8 @@ namespace ixtabex_com.sync
             {
                 case SimMasterHub.ProductId:
                     return new SimMasterHub(serialNumber);
+                case SimLegato.ProductId:
+                    return new SimLegato(serialNumber);
                 default:
                     throw new global::System.Runtime.InteropServices.COMException(
                         "No sync module with serial number '" + serialNumber + "' is connected.", unchecked((int)0x80004005));

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Threading;
-using fiberbyte_com.sync;
-using fiberbyte_com.sync.@private;
-using module_legato;
+using ixtabex_com.sync;
+using ixtabex_com.sync.@private;
+using static Modules.Legato.module_legato;
 using Convert = System.Convert;
 using Arith = System.Int64;
-using Com.Ixtabex.MessageForm;
+using static Com.Ixtabex.MessageForm;
 
 namespace Modules.Legato
 {
@@ -30,7 +30,7 @@ namespace Modules.Legato
         private const int AddListItemMax = 1000;
         
         private ILegatoIo LegatoPrivate = null;
-        private fiberbyte_com.sync.ILegato legatoI;        
+        private ixtabex_com.sync.ILegato legatoI;        
         private System.Windows.Forms.ListBox debugListBox;
         private AddListItem debugListDelegate;
         private MessageDelegate messDelegate;
@@ -50,7 +50,7 @@ namespace Modules.Legato
         private UInt64[]currentInTick;
         private int[] maxDataSize;
 
-        public legato_engine(fiberbyte_com.sync.ILegato theLegatoI, string theSerialString, MessageDelegate newMessDelegate, ListBox theDeboxList)
+        public legato_engine(ixtabex_com.sync.ILegato theLegatoI, string theSerialString, MessageDelegate newMessDelegate, ListBox theDeboxList)
         {
             legatoI = theLegatoI;
             serialString = theSerialString;
@@ -82,7 +82,7 @@ namespace Modules.Legato
 
             // The private I/O interface is reached by casting the same object, so it must also
             // implement that interface or this throws.
-            LegatoPrivate = ((fiberbyte_com.sync.@private.ILegato)(object)theLegatoI).Io;
+            LegatoPrivate = ((ixtabex_com.sync.@private.ILegato)(object)theLegatoI).Io;
         }
 
         public void Close()
@@ -393,7 +393,7 @@ namespace Modules.Legato
                     ushort theWord = 0x8000;
                     // A word holds at most 16383 ticks; longer gaps are split, e.g. a gap of 40000
                     // becomes 16383 + 16383 + 7234 ticks, all at the same level.
-                    if (nextTick - currentTick < MaxNumTicks)
+                    if (nextTick - currentTick <= MaxNumTicks)
                     {
                         if (theState)
                             theWord |= isHighMask;

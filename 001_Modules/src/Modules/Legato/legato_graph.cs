@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Com.Ixtabex.MessageForm;
-using Com.Ixtabex.ProjectEvMgr;
-using module_legato;
+using static Com.Ixtabex.MessageForm;
+using static Modules.Legato.module_legato;
 using SyncGraph;
 using System.Drawing;
 

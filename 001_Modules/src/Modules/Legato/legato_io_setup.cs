@@ -6,7 +6,6 @@ namespace Modules.Legato
 	using System.ComponentModel;
 	using System.Windows.Forms;
     using System.Xml;
-    using Com.Ixtabex.Center;
 
 	public class legato_io_setup : System.Windows.Forms.UserControl, IO_interface
 	{//legato_io_setup
@@ -560,7 +559,7 @@ namespace Modules.Legato
                 case ixtabex_com.sync.LegatoChannelConnectionType.BNC:
                     // Result in seconds. For example, a 5 ns cable on BNC with a 1.0 ns internal
                     // delay gives 5 - 1.0 - 1.9 = 2.1 ns.
-                    return (ioCableDelaySec - ioInternalRxDelaySec - ioInternalConnDelaySec);
+                    return (ioCableDelaySec - ioInternalTxDelaySec - ioInternalConnDelaySec);
                 case ixtabex_com.sync.LegatoChannelConnectionType.Probe:
                     return (ioCableDelaySec + sondaProbe.ProbeConnDelay);
             }

@@ -244,7 +244,7 @@ namespace Modules.Legato
             // Column 0 holds raw cycle numbers and is shown only when internal options are on.
             if (!commonSetting.ShowInternalOptions)
             {
-                outputGrid.Columns[0].Width = 0;
+                outputGrid.Columns[0].Width = outputGrid.Columns[0].MinimumWidth;
                 outputGrid.Columns[0].Visible = false;
             }
             else
@@ -257,18 +257,18 @@ namespace Modules.Legato
             // The second column is the Time (uS)
             outputGrid.Columns[1].Name = "Time (uS)";
             // Placeholder width. outputGrid_Resize sets the real one.
-            outputGrid.Columns[1].Width = 1;
+            outputGrid.Columns[1].Width = outputGrid.Columns[1].MinimumWidth;
             outputGrid.Columns[1].SortMode = DataGridViewColumnSortMode.NotSortable;
 
             // The third column is the Bit Pattern
             outputGrid.Columns[2].Name = "Bit Pattern";
-            outputGrid.Columns[2].Width = 1;
+            outputGrid.Columns[2].Width = outputGrid.Columns[2].MinimumWidth;
             outputGrid.Columns[2].SortMode = DataGridViewColumnSortMode.NotSortable;
 
             for (int i = 0; i < outputsList.Length; i++)
             {
                 outputGrid.Columns[i + 3].Name = outputsList[i].IoName;
-                outputGrid.Columns[i + 3].Width = 1;
+                outputGrid.Columns[i + 3].Width = outputGrid.Columns[i + 3].MinimumWidth;
                 outputGrid.Columns[i + 3].ReadOnly = true;
                 outputGrid.Columns[i + 3].SortMode = DataGridViewColumnSortMode.NotSortable;
             }
@@ -530,7 +530,7 @@ namespace Modules.Legato
                                         }
 
                                         // emptyFill holds the last level out to the right edge.
-                                        // repeatLast draws the pattern again from the last event's
+                                        // emptyLoopBack draws the pattern again from the last event's
                                         // time, in the second pen.
                                         if (outputsList[k].io.PatternEmptyMode() == legato_engine.PatternEmptyBehavour.emptyFill)
                                         {
@@ -538,7 +538,7 @@ namespace Modules.Legato
                                             break;
                                         }
 
-                                        if (outputsList[k].io.PatternEmptyMode() == legato_engine.PatternEmptyBehavour.repeatLast)
+                                        if (outputsList[k].io.PatternEmptyMode() == legato_engine.PatternEmptyBehavour.emptyLoopBack)
                                         {
                                             if (draw.Color != Color.Red)
                                             {
@@ -2215,7 +2215,7 @@ namespace Modules.Legato
 
                 for (int k = 1; k < outputGrid.Columns.Count; k++)
                 {
-                    outputGrid.Columns[k].Width = colWth;
+                    outputGrid.Columns[k].Width = Math.Max(colWth, outputGrid.Columns[k].MinimumWidth);
                 }
             }
         }

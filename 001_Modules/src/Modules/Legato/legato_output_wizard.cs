@@ -6,6 +6,7 @@ namespace Modules.Legato
     using System.Drawing;
     using System.Windows.Forms;
     using System.Xml.Schema;
+    using Com.Ixtabex.DataDef;
 
     public class legato_output_wizard : Form
     {

@@ -9,8 +9,8 @@ using System.Xml;
 
 using Com.Ixtabex;
 using Com.Ixtabex.modules;
-using FbUsbTree;
-using IxtabexComputing.CBear;
+using Com.Ixtabex.DataDef;
+using static Modules.FbUsbTree;
 
 namespace Modules.Legato
 {
@@ -158,7 +158,7 @@ namespace Modules.Legato
                 {
                     Delays[i] = 0;
 
-                    legato_io_setup Io = ioChannels[i];
+                    IO_interface Io = ioChannels[i];
                     Delays[i] = Io.PropogationDelayTx();
                 }
                 return Delays;
@@ -312,7 +312,7 @@ namespace Modules.Legato
         private void SetButtons(bool start, bool stop)
         {
             CommonSettings st = CommonSettings.Instance;
-            if(st.syncSettings.SyncState() != SyncState.noSync) { start = false; stop = ModuleState == ModState.modStateError; } 
+            if(st.syncSettings.SyncState() != CommonSettings.SyncSettings.SyncStateEnum.syncStopped) { start = false; stop = ModuleState == ModState.modStateError; } 
 
             toolStripButMRun.Enabled = start;
             toolStripButMStop.Enabled = (stop | ModuleState == ModState.modStateError);
@@ -421,7 +421,7 @@ namespace Modules.Legato
             {
                 IO_interface ldio = ioChannels[i];
                 ulong delayError = 0;
-                if (cableDelayCompEnable.Checked) delayError = (ulong)Math.Round(ldio.PropogationDelayRx());
+                if (cableDelayCompEnable.Checked) delayError = (ulong)(long)Math.Round(ldio.PropogationDelayRx() * 1e9);
 
                 db.inputs[i].ioNum = i;
                 db.inputs[i].userName = ldio.IoName();
@@ -653,7 +653,7 @@ namespace Modules.Legato
                 double theMaxDelay = 0;
                 for (int i = 0; i < ioChannels.Length; i++)
                 {
-                    legato_io_setup Io = ioChannels[i];
+                    IO_interface Io = ioChannels[i];
                     if (Io.IsOutput())
                     {
                         if (theMaxDelay < Io.PropogationDelayTx()) theMaxDelay = Io.PropogationDelayTx();
@@ -664,7 +664,7 @@ namespace Modules.Legato
                 double[] theDelays = new double[ioChannels.Length];
                 for (int i = 0; i < ioChannels.Length; i++)
                 {
-                    legato_io_setup Io = ioChannels[i];
+                    IO_interface Io = ioChannels[i];
                     theDelays[i] = theMaxDelay - Io.PropogationDelayTx();
                 }
 
@@ -1097,7 +1097,7 @@ namespace Modules.Legato
                                 }
                                 theCsvWriter.WriteLine("");
 
-                                theCsvWriter.Write("Time (s)");
+                                theCsvWriter.Write("Time (ns)");
                                 for (int i = 0; i < db.inputs.Length; i++)
                                 {
                                     if (db.inputs[i].userName != "") theCsvWriter.Write(listSep + db.inputs[i].userName);

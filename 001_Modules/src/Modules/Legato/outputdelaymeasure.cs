@@ -3,7 +3,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using fiberbyte_com.sync;
+using ixtabex_com.sync;
 
 #endregion
 
