@@ -134,7 +134,8 @@ namespace Tests
                 FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 string message = text != null ? (string)text.GetValue(dialog) : dialog.Text;
                 Seen.Add(message);
-                answer(dialog, message);
+                // answered from the dialog's own loop, so that the timer also answers what the answer opens
+                dialog.BeginInvoke((Action)(() => answer(dialog, message)));
             };
             timer.Start();
         }

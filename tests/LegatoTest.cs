@@ -63,6 +63,23 @@ namespace Tests
             return Field<ToolStrip>(panel, "toolStrip1").Items.OfType<ToolStripButton>().Single(b => b.Text == text);
         }
 
+        /// <summary>Answers a file dialog: the file name (its second box) and Open.</summary>
+        private static void OpenFile(Form dialog, string path)
+        {
+            Dialogs.All(dialog).OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = path;
+            Dialogs.Press(dialog, "Open");
+        }
+
+        /// <summary>Presses Run; a refusal's message box is answered and fails the test.</summary>
+        private static void Run(module_legato panel)
+        {
+            using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
+            {
+                Tool(panel, "Run").PerformClick();
+                Assert.Empty(dialogs.Seen);
+            }
+        }
+
         private static void SetInput(legato_io_setup row)
         {
             Find<RadioButton>(row, "IoModeInRadio").Checked = true;
@@ -118,7 +135,117 @@ namespace Tests
                 Assert.False(Find<TextBox>(panel, "logFileNameEdit").Enabled);
                 Click(Find<CheckBox>(panel, "logFileCheck"));
                 Assert.True(Find<TextBox>(panel, "logFileNameEdit").Enabled);
+                string logName = Path.Combine(Path.GetTempPath(), "bench.dab");
+                using (new Dialogs((d, m) => OpenFile(d, logName)))
+                    Find<Button>(panel, "logFileNameBut").PerformClick();
+                Assert.Equal(logName, Find<TextBox>(panel, "logFileNameEdit").Text);
                 Assert.Empty(messages);
+            }
+        }
+
+        private static void Mouse(Control target, string action, MouseButtons button, int x, int y)
+        {
+            typeof(Control).GetMethod("On" + action, BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(target, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
+        }
+
+        private static string Events(IO_interface io)
+        {
+            return string.Join(" ", Enumerable.Range(0, io.PatternEventCount()).Select(i => io.PatternEvent(i)).Select(e => e.tick + (e.tickEvent ? "H" : "L")));
+        }
+
+        [Fact]
+        public void OutputTabEditsThePatternsThatStartSends()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                module_legato panel = Panel(host, new List<string>());
+                legato_output_setup output = Find<legato_output_setup>(panel, "legato_output_setup1");
+                TabControl tabs = Field<TabControl>(panel, "tabControl1");
+                tabs.SelectedTab = Field<TabPage>(panel, "tabPageOutSettings");
+                IO_interface io0 = panel.Io(0), io1 = panel.Io(1);
+
+                // the wizard of output 2: 2.5 MHz
+                Button channel2 = Find<Panel>(output, "outputButsPanel").Controls.OfType<Button>().Single(b => 1.Equals(b.Tag));
+                using (new Dialogs((d, m) =>
+                {
+                    Find<RadioButton>(d, "outTypeFreqRadio").Checked = true;
+                    Find<ComboBox>(d, "outFreqUnitsCombo").SelectedIndex = 0;
+                    Find<TextBox>(d, "outFreqEdit").Text = "2.5";
+                    Dialogs.Press(d, "OK");
+                }))
+                    channel2.PerformClick();
+                Assert.Equal(OutputModeType.setFreq, io1.OutputMode());
+                Assert.Equal(2.5e6, io1.OutputFreq());
+                Assert.Equal(Com.Ixtabex.DataDef.FreqBase.MHz, io1.OutputFreqBase());
+                Assert.EndsWith("Output, 2.500000 MHz", channel2.Text);
+
+                // output 1 on the graphical editor: band 1 lies at y 25..55, a 5 ns tick is pixels_Tick wide after 20
+                Panel view = Find<Panel>(output, "panel1");
+                double px = Field<double>(output, "pixels_Tick");
+                Func<int, int> x = ns => 20 + (int)Math.Round(ns / 5 * px);
+                Func<string, ToolStripMenuItem> menu = name => Field<ToolStripMenuItem>(output, name);
+                Action<int, int, MouseButtons> click = (xx, yy, b) => { Mouse(view, "MouseDown", b, xx, yy); Mouse(view, "MouseUp", b, xx, yy); };
+                click(x(0) + 1, 40, MouseButtons.Left);                     // toggle 0..50 ns
+                Assert.Equal("0H 5L", Events(io0));
+                click(x(100) + 1, 40, MouseButtons.Right);
+                menu("cmSetHighMenuItem").PerformClick();                   // 100..150 ns high
+                Mouse(view, "MouseDown", MouseButtons.Left, x(200) + 1, 10);   // a rectangle over band 1, 200..299 ns
+                Mouse(view, "MouseMove", MouseButtons.Left, x(295) + 1, 70);
+                Mouse(view, "MouseUp", MouseButtons.Left, x(295) + 1, 70);
+                menu("cmToggleMenuItem").PerformClick();
+                Assert.Equal("0H 5L 10H 15L 20H 30L", Events(io0));
+                Mouse(view, "MouseDown", MouseButtons.Left, x(300), 40);    // drag the edge at 300 ns to 350 ns
+                Mouse(view, "MouseMove", MouseButtons.Left, x(350), 40);
+                Mouse(view, "MouseUp", MouseButtons.Left, x(350), 40);
+                Assert.Equal("0H 5L 10H 15L 20H 35L", Events(io0));
+
+                // Insert Delay: an empty entry and a word are refused, 0.1 us shifts what follows 60 ns
+                List<string> refusals = new List<string>();
+                using (new Dialogs((d, m) =>
+                {
+                    if (d is InputBox)
+                    {
+                        foreach (string entry in new[] { "", "ten", "0.1" })
+                        {
+                            Find<TextBox>(d, "inputText").Text = entry;
+                            Dialogs.Press(d, "OK");
+                        }
+                    }
+                    else
+                    {
+                        refusals.Add(m);
+                        Dialogs.Press(d, "OK");
+                    }
+                }))
+                {
+                    click(x(60) + 1, 40, MouseButtons.Right);
+                    menu("cmInsertDelayMenuItem").PerformClick();
+                }
+                Assert.Equal(new[] { "Please enter a valid number", "Please enter a valid number" }, refusals);
+                Assert.Equal("0H 5L 20H 25L 30H 45L", Events(io0));
+                click(x(600) + 1, 40, MouseButtons.Right);
+                menu("cmRepeatMenuItem").PerformClick();
+                Assert.Equal("0H 5L 20H 25L 30H 45L 60L", Events(io0));
+
+                // the text grid shows a row per change; leaving it keeps every pattern
+                TabControl outTabs = Find<TabControl>(output, "tabControl1");
+                outTabs.SelectedTab = Find<TabPage>(output, "tabPageListSetup");
+                DataGridView grid = Find<DataGridView>(output, "outputGrid");
+                Assert.Equal(new[] { "1X000", "0X000", "1X000", "0X000", "1X000", "1X000", "0X000", "0X000" },
+                    grid.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null).Select(r => (string)r.Cells[2].Value));
+                Call(output, "outputGrid_Leave", grid, EventArgs.Empty);
+                Assert.Equal("0H 5L 20H 25L 30H 45L 60L", Events(io0));
+                Assert.Equal(legato_engine.PatternEmptyBehavour.emptyLoopBack, io0.PatternEmptyMode());
+                Assert.Equal("0H 20L 40H", Events(io1));
+
+                // Start sends them as run words
+                Assert.Equal("", panel.ConfirmAcqStart());
+                SimLegato device = Device(panel);
+                Assert.Equal(new ushort[] { 0xC005, 0x800F, 0xC005, 0x8005, 0xC00F, 0x800F }, ((SimLegatoChannel)device.ChannelList[0]).Pattern);
+                Assert.True(((SimLegatoChannel)device.ChannelList[0]).PatternLoops);
+                Assert.Equal(new ushort[] { 0xC014, 0x8014 }, ((SimLegatoChannel)device.ChannelList[1]).Pattern);
             }
         }
 
@@ -134,7 +261,7 @@ namespace Tests
                 SetInput(rows[1]);
                 SetInput(rows[3]);
 
-                Tool(panel, "Run").PerformClick();
+                Run(panel);
                 Assert.Equal(module_base.ModState.modStateRunning, panel.ModuleState);
                 Block block = Acquire(panel, 30);
                 // input 2 sees 2 kHz and input 4 sees 4 kHz: an edge each 250 and 125 us from the start, high first
@@ -175,7 +302,7 @@ namespace Tests
                 }
                 Assert.Equal(module_base.ModState.modStateConfiguration, panel.ModuleState);
                 delay.Text = "0.0";
-                Tool(panel, "Run").PerformClick();
+                Run(panel);
                 Assert.Equal(module_base.ModState.modStateRunning, panel.ModuleState);
                 Tool(panel, "Stop").PerformClick();
             }
@@ -262,6 +389,275 @@ namespace Tests
                 Block block = Acquire(panel, 0);
                 Assert.Equal(tick * 10 + 500000, block.inputs[0].inputData[0].nsTime);
                 panel.Stop();
+            }
+        }
+
+        /// <summary>The Input Definition rows' function choices, in row order.</summary>
+        private static List<ComboBox> FunctionCombos(module_legato panel)
+        {
+            return Dialogs.All(Find<legato_input_setup>(panel, "legato_input_setup1")).OfType<ComboBox>().ToList();
+        }
+
+        [Fact]
+        public void InputFunctionsShowTheirValuesWhileRunning()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                module_legato panel = Panel(host, new List<string>());
+                legato_io_setup[] rows = Rows(panel);
+                SetInput(rows[1]);
+                SetInput(rows[3]);
+                SetInput(rows[4]);
+                panel.TimerTick(true);
+                Field<TabControl>(panel, "tabControl1").SelectedTab = Field<TabPage>(panel, "tabPageInDefinition");
+                List<ComboBox> functions = FunctionCombos(panel);
+                Assert.Equal(3, functions.Count);
+                functions[0].SelectedItem = "Frequency";
+                functions[1].SelectedItem = "Period";
+                functions[2].SelectedItem = "Edge count";
+
+                Run(panel);
+                Block block = Acquire(panel, 30);
+                panel.DispLatestData();
+                Tool(panel, "Stop").PerformClick();
+                List<string> values = Dialogs.All(Find<legato_input_setup>(panel, "legato_input_setup1")).OfType<TextBox>().Select(t => t.Text).ToList();
+                Assert.Equal("2000.000 Hz", values[0]);
+                Assert.Equal("250.000 us", values[1]);
+                Assert.Equal(block.inputs[4].inputData.Length + " edges", values[2]);
+                Assert.Equal(new[] { "Frequency", "Period", "Edge count" }, block.functions.Select(f => f.caption));
+                Assert.Equal(new[] { "I/O 2", "I/O 4", "I/O 5" }, block.functions.Select(f => f.userName));
+            }
+        }
+
+        [Fact]
+        public void GraphTabTriggersAndListsTheFunctions()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                host.Size = new System.Drawing.Size(900, 700);
+                module_legato panel = Panel(host, new List<string>());
+                SetInput(Rows(panel)[2]);
+                panel.TimerTick(true);
+                FunctionCombos(panel)[0].SelectedItem = "Frequency";
+                Field<TabControl>(panel, "tabControl1").SelectedTab = Field<TabPage>(panel, "tabPageGraph");
+                legato_graph graph = Find<legato_graph>(panel, "legato_graph1");
+                SyncGraph.RotarySwitch timeBase = Field<SyncGraph.RotarySwitch>(graph, "rotSwTimeBase");
+                timeBase.SetValue(50000);
+                Assert.Equal(50000, Field<int>(graph, "nS_Div"));
+                Field<ComboBox>(graph, "trigChanCombo").SelectedIndex = 2;
+                Field<TrackBar>(graph, "trigTypeTrack").Value = 1;
+
+                Run(panel);
+                Acquire(panel, 30);
+                panel.DispLatestData();
+                panel.TimerTick(true);
+                Tool(panel, "Stop").PerformClick();
+                ListViewItem function = Field<ListView>(graph, "funcListView").Items.Cast<ListViewItem>().Single();
+                Assert.Equal(new[] { "I/O 3", "Frequency", "3000.000 Hz" }, function.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(3).Select(i => i.Text));
+                Label status = Field<Label>(graph, "trigLabel");
+                Assert.True(DeviceList.Pump(() => status.Text == "Triggered", 10), "trigger status: " + status.Text);
+            }
+        }
+
+        [Fact]
+        public void LogFileWrittenWhileRunningConvertsToCsv()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "legato_log_test");
+            Directory.CreateDirectory(dir);
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                module_legato panel = Panel(host, new List<string>());
+                legato_io_setup[] rows = Rows(panel);
+                SetInput(rows[1]);
+                SetInput(rows[2]);
+                panel.TimerTick(true);
+                FunctionCombos(panel)[0].SelectedItem = "Frequency";
+                Click(Find<CheckBox>(panel, "logFileCheck"));
+                Find<TextBox>(panel, "logFileNameEdit").Text = Path.Combine(dir, "run1");
+
+                // a refused start leaves the file free for the next one
+                Find<TextBox>(rows[4], "cableDelayEdit").Text = "x";
+                Assert.NotEqual("", panel.ConfirmAcqStart());
+                Find<TextBox>(rows[4], "cableDelayEdit").Text = "0";
+                Run(panel);
+                Assert.Equal(module_base.ModState.modStateRunning, panel.ModuleState);
+                List<Block> blocks = new List<Block> { Acquire(panel, 20), Acquire(panel, 20) };
+                Tool(panel, "Stop").PerformClick();
+
+                string csvPath = Path.Combine(dir, "run1.csv");
+                using (FileStream log = File.OpenRead(Path.Combine(dir, "run1.dab")))
+                using (StreamWriter csv = new StreamWriter(csvPath))
+                {
+                    BinaryFormatter formatter = new BinaryFormatter();
+                    GlobalFileHeader header = (GlobalFileHeader)formatter.Deserialize(log);
+                    Assert.Equal("Legato", header.modType);
+                    module_legato reader = new module_legato();
+                    Assert.Equal("", reader.LogFileCheckModHeader(log, formatter, header.modVer));
+                    long data = log.Position;
+                    DateTime date;
+                    ulong startNs;
+                    Assert.True(reader.LogFileHeaderGetStartDate(log, formatter, out date, out startNs));
+                    Assert.Equal(blocks[0].startNs, startNs);
+                    Assert.Equal(blocks[0].date, date);
+                    log.Position = data;
+                    Block first = reader.LogFileDataToDataBlock(log, formatter);
+                    Assert.Equal(blocks[0].inputs[1].inputData, first.inputs[1].inputData);
+                    Assert.Equal(blocks[0].functions, first.functions);
+                    log.Position = data;
+                    Assert.True(reader.LogFileHeaderToCSV(log, csv, formatter, ","));
+                    log.Position = data;
+                    while (log.Position < log.Length)
+                        Assert.True(reader.LogFileDataToCSV(log, csv, formatter, ","));
+                }
+                string[] lines = File.ReadAllLines(csvPath);
+                Assert.Equal("Start Ref," + blocks[0].startNs, lines[3]);
+                Assert.Equal(",Input 0,Input 1,Input 2,Input 3,Input 4", lines[6]);
+                Assert.Equal("Time (ns),I/O 1,I/O 2,I/O 3,I/O 4,I/O 5", lines[7]);
+                List<string[]> rowsOut = lines.Skip(8).Select(l => l.Split(',')).ToList();
+                // each transition is a row at its time with the new level in its column
+                foreach (Block block in blocks)
+                    foreach (int input in new[] { 1, 2 })
+                        foreach (Block.InputDataStruct_1_1 edge in block.inputs[input].inputData)
+                            Assert.Contains(rowsOut, r => r[0] == edge.nsTime.ToString() && r[1 + input] == (edge.state ? "1" : "0"));
+                Assert.Equal(2 * blocks.Sum(b => b.inputs[1].inputData.Concat(b.inputs[2].inputData).Select(d => d.nsTime).Distinct().Count()), rowsOut.Count);
+            }
+        }
+
+        [Fact]
+        public void ProjectXmlRestoresTheSettings()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                module_legato panel = Panel(host, new List<string>());
+                legato_io_setup[] rows = Rows(panel);
+                IO_interface io0 = panel.Io(0), io1 = panel.Io(1), io2 = panel.Io(2);
+                Find<TextBox>(rows[0], "userNameText").Text = "Clock";
+                io0.PatternEventAdd(0, true);
+                io0.PatternEventAdd(10, false);
+                io0.PatternEventsSetRepeat(500);
+                io1.SetOutputMode(OutputModeType.setFreq);
+                io1.SetOutputFreq(1e6);
+                io1.SetOutputFreqBase(Com.Ixtabex.DataDef.FreqBase.KHz);
+                SetInput(rows[2]);
+                Find<RadioButton>(rows[2], "IoLevCmosRadio").Checked = true;
+                Find<TextBox>(rows[3], "cableDelayEdit").Text = "12.5";
+                Assert.Equal("", panel.ConfirmAcqStart());
+                Click(Find<CheckBox>(panel, "cableDelayCompEnable"));
+                Click(Find<CheckBox>(panel, "logFileCheck"));
+                Find<TextBox>(panel, "logFileNameEdit").Text = "night_run";
+                panel.UserName = "Bench";
+
+                XmlDocument project = new XmlDocument();
+                XmlElement modules = (XmlElement)project.AppendChild(project.CreateElement("MainSettings")).AppendChild(project.CreateElement("Modules"));
+                Assert.True(panel.SaveToXML(project, modules));
+                string saved = modules.InnerXml;
+
+                // change everything, then load the project back
+                Find<TextBox>(rows[0], "userNameText").Text = "Other";
+                io0.PatternEventsClear();
+                io1.SetOutputMode(OutputModeType.userDefined);
+                Find<RadioButton>(rows[2], "IoModeOutRadio").Checked = true;
+                Find<TextBox>(rows[3], "cableDelayEdit").Text = "0";
+                Click(Find<CheckBox>(panel, "cableDelayCompEnable"));
+                Click(Find<CheckBox>(panel, "logFileCheck"));
+                Find<TextBox>(panel, "logFileNameEdit").Text = "";
+                panel.UserName = "";
+                Assert.True(panel.LoadFromXML(project, modules));
+
+                Assert.Equal("Bench", panel.UserName);
+                Assert.Equal("Clock", io0.IoName());
+                Assert.Equal("0H 10L 50L", Events(io0));
+                Assert.Equal(legato_engine.PatternEmptyBehavour.emptyLoopBack, io0.PatternEmptyMode());
+                Assert.Equal(OutputModeType.setFreq, io1.OutputMode());
+                Assert.Equal(1e6, io1.OutputFreq());
+                Assert.Equal(Com.Ixtabex.DataDef.FreqBase.KHz, io1.OutputFreqBase());
+                Assert.False(io2.IsOutput());
+                Assert.Equal(2.0, Device(panel).ChannelList[2].Voltage);
+                Assert.Equal("12.5", Find<TextBox>(rows[3], "cableDelayEdit").Text);
+                Assert.True(panel.CableCompEnabled);
+                Assert.True(Find<CheckBox>(panel, "logFileCheck").Checked);
+                Assert.Equal("night_run", Find<TextBox>(panel, "logFileNameEdit").Text);
+                XmlElement again = project.CreateElement("Modules");
+                Assert.True(panel.SaveToXML(project, again));
+                Assert.Equal(saved, again.InnerXml);
+            }
+        }
+
+        [Fact]
+        public void DemoModeDisconnectsTheIoMeasurement()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                module_legato panel = Panel(host, new List<string>());
+                panel.SetDemoMode(true);
+                Assert.Equal(ixtabex_com.sync.@private.LegatoIoMeasurement.IoCtrlDisconnected, Device(panel).IoMeasurement);
+                panel.SetDemoMode(false);
+                Assert.Equal(ixtabex_com.sync.@private.LegatoIoMeasurement.IoMeasureSync, Device(panel).IoMeasurement);
+            }
+        }
+
+        [Fact]
+        public void InternalOptionsShowTheDebugTabs()
+        {
+            string image = Path.Combine(Path.GetTempPath(), "legato_test.rbf");
+            File.WriteAllBytes(image, new byte[] { 1, 2, 3, 4, 5 });
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                CommonSettings.Instance.SetShowInternalOptions(true);
+                module_legato panel;
+                try { panel = Panel(host, new List<string>()); }
+                finally { CommonSettings.Instance.SetShowInternalOptions(false); }
+                Assert.Contains("Sync Debug", Field<TabControl>(panel, "tabControl1").TabPages.Cast<TabPage>().Select(t => t.Text));
+                Field<TabControl>(panel, "tabControl1").SelectedTab = Field<TabPage>(panel, "tabPageSyncDebug");
+                Com.Ixtabex.modules.tabSyncDebug debug = Find<Com.Ixtabex.modules.tabSyncDebug>(panel, "tabSyncDebug1");
+                fiberbyte_com.fx2.SimFx2 fpga = (fiberbyte_com.fx2.SimFx2)Device(panel).Fx2Device;
+
+                // registers: a byte and a word written, then read back
+                Find<TextBox>(debug, "FPGByteAddrText").Text = "0x20";
+                Find<TextBox>(debug, "FPGAByteDataText").Text = "0x07";
+                Find<Button>(debug, "FPGAByteWriteBut").PerformClick();
+                Find<TextBox>(debug, "FPGAByteDataText").Text = "";
+                Find<Button>(debug, "FPGAByteReadBut").PerformClick();
+                Assert.Equal("0x07", Find<TextBox>(debug, "FPGAByteDataText").Text);
+                Find<TextBox>(debug, "FPGAWordAddrText").Text = "0x40";
+                Find<TextBox>(debug, "FPGAWordDataText").Text = "0xBEEF";
+                Find<Button>(debug, "FPGAWordWriteBut").PerformClick();
+                Find<TextBox>(debug, "FPGAWordDataText").Text = "";
+                Find<Button>(debug, "FPGAWordReadBut").PerformClick();
+                Assert.Equal("0xBEEF", Find<TextBox>(debug, "FPGAWordDataText").Text);
+
+                // the command log records the register commands while it is on
+                File.Delete(fpga.CommandLogPath);
+                Button commandLog = Find<Button>(debug, "cmndLogBut");
+                commandLog.PerformClick();
+                Assert.Equal("Stop Command Log", commandLog.Text);
+                Find<Button>(debug, "FPGAByteReadBut").PerformClick();
+                commandLog.PerformClick();
+                Find<Button>(debug, "FPGAByteReadBut").PerformClick();
+                Assert.Equal("Start Command Log", commandLog.Text);
+                Assert.Equal(new[] { "GetByte 0x20 0x07" }, File.ReadAllLines(fpga.CommandLogPath));
+
+                // missed SOFs: the count register, logged at once and then each minute
+                Click(Find<CheckBox>(debug, "debugMissedSofCheck"));
+                Click(Find<CheckBox>(debug, "debugSyncParmsCheck"));
+                for (int i = 0; i < 12; i++)
+                    panel.TimerTick(true);
+                Assert.StartsWith("7 @ ", (string)Find<ListBox>(debug, "debugMissedSofList").Items.Cast<object>().Single());
+                Assert.Equal(12, Find<ListBox>(debug, "debugSyncParmsList").Items.Count);
+                Assert.StartsWith("phinteg: 0x", (string)Find<ListBox>(debug, "debugSyncParmsList").Items[0]);
+                Assert.NotEqual("", Find<TextBox>(debug, "debugPhintegMaxEdit").Text);
+                Assert.NotEqual("", Find<TextBox>(debug, "debugPwmMinEdit").Text);
+
+                // an FPGA image from a file
+                using (new Dialogs((d, m) => OpenFile(d, image)))
+                    Find<Button>(debug, "loadFpgaBut").PerformClick();
+                Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, fpga.FpgaImage);
             }
         }
 

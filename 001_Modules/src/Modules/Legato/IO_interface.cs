@@ -1,8 +1,8 @@
 namespace Modules.Legato
 {
-    /// <summary>How an output channel makes its pattern: a square wave of a set frequency, or the
-    /// user's own pattern (userPattern is the same mode under its other name).</summary>
-    public enum OutputModeType { setFreq, userDefined, userPattern = userDefined }
+    /// <summary>How an output channel makes its pattern: the user's own pattern, as a new channel
+    /// does (userPattern is the same mode under its other name), or a square wave of a set frequency.</summary>
+    public enum OutputModeType { userDefined, setFreq, userPattern = userDefined }
 
     /// <summary>
     /// One Legato I/O channel as the module's tabs see it: its mode, output pattern, delays and

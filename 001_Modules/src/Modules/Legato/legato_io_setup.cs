@@ -1657,7 +1657,7 @@ namespace Modules.Legato
                 // Redisplaying sets the radios, and that pushes the loaded mode and level to the
                 // engine.
                 this.DisplayFromConfig();
-                this.EnableStuff(null,null);
+                this.UpdateConfig();
 
                 return true;
             }

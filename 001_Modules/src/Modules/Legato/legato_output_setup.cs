@@ -1268,8 +1268,8 @@ namespace Modules.Legato
             OutputDispComponents op = (OutputDispComponents)cmMenu.Tag;
             ulong end_tick = op.startTick;
             
-            // For a single click, acts on the tick under the press point. For a rectangle, acts on
-            // every tick from start to end on each channel whose band lies fully inside it.
+            // For a single click, acts on the tick under the press point. For a rectangle, toggles
+            // once each cell from start to end on each channel whose band lies fully inside it.
             if (!mouseData.hasDragged)
             {
                 if (mouseData.xStartCoord >= lftBord && 
@@ -1312,7 +1312,9 @@ namespace Modules.Legato
                         outputsList[i].OutputMode == OutputModeType.userDefined &&
                         outputsList[i].Enabled)
                     {
-                        for (ulong tick = tStart; tick <= tEnd; tick++)
+                        // A toggle acts on the whole 5-tick cell holding the time, TimeBaseNs 5 ns ticks.
+                        ulong cellTicks = (ulong)outputsList[i].io.TimeBaseNs();
+                        for (ulong tick = tStart - tStart % cellTicks; tick <= tEnd; tick += cellTicks)
                         {
                             ulong selTick = tick * 5;
 
@@ -1958,8 +1960,8 @@ namespace Modules.Legato
         }
 
         /// <summary>
-        /// Rebuilds the events of every channel from the table, so on leaving the grid the table
-        /// replaces the patterns. Rows are walked in their current order, which RequestSort keeps
+        /// Rebuilds the events of every enabled user-defined output from the table, so on leaving
+        /// the grid the table replaces their patterns; a repeating one keeps its repeat point. Rows are walked in their current order, which RequestSort keeps
         /// ascending by cycle. Each channel starts from its initial state, and an event is added
         /// only where the channel's level differs from the row before. Rows with an empty cycle
         /// cell, such as the new-row placeholder, are skipped.
@@ -1969,6 +1971,11 @@ namespace Modules.Legato
             // Clear all events
             for (int i = 0; i < outputsList.Length; i++)
             {
+                 if (outputsList[i].OutputMode != OutputModeType.userDefined || !outputsList[i].Enabled)
+                     continue;
+                 ulong repeatNs = 0;
+                 if (outputsList[i].io.PatternEmptyMode() == legato_engine.PatternEmptyBehavour.emptyLoopBack && outputsList[i].io.PatternEventCount() > 0)
+                     repeatNs = outputsList[i].io.PatternEvent(outputsList[i].io.PatternEventCount() - 1).tick * (ulong)outputsList[i].io.TimeBaseNs();
                  outputsList[i].io.PatternEventsClear();
 
                  bool State = outputsList[i].io.OutputInitialState();
@@ -1994,6 +2001,8 @@ namespace Modules.Legato
                          }
                      }
                  }
+                 if (repeatNs > 0)
+                     outputsList[i].io.PatternEventsSetRepeat(repeatNs);
             }
         }
 

@@ -940,6 +940,8 @@ namespace Modules.Legato
                 // put it in the data dir.
                 fullLogFileName = cs.CheckAppendDataDir(fullLogFileName);
 
+                // a start that was refused after opening the file left it open
+                LogFileClose();
                 logStream = File.Create(fullLogFileName);
 
                 BinaryFormatter theFormatter = new BinaryFormatter();
