@@ -661,6 +661,135 @@ namespace Tests
             }
         }
 
+        // ---- the rules the jobs rest on ----
+
+        [Fact]
+        public void PatternWordsSplitLongRunsKeepTheLongestWholeAndRefuseMarkerWords()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                List<string> messages = new List<string>();
+                module_legato panel = Panel(host, messages);
+                IO_interface io0 = panel.Io(0), io2 = panel.Io(2);
+                io0.PatternEventAdd(0, true);
+                io0.PatternEventAdd(16383, false);     // high for exactly the longest word
+                io0.PatternEventAdd(56383, true);      // low for 40000 ticks: 16383 + 16383 + 7234
+                io2.PatternEventAdd(0, true);
+                io2.PatternEventAdd(10, false);
+                io2.PatternEventAdd(11, true);         // low for one tick would read as the data-start token
+                Assert.Equal("", panel.ConfirmAcqStart());
+                SimLegato device = Device(panel);
+                Assert.Equal(new ushort[] { 0xFFFF, 0xBFFF, 0xBFFF, 0x9C42, 0xCFFF }, ((SimLegatoChannel)device.ChannelList[0]).Pattern);
+                Assert.False(((SimLegatoChannel)device.ChannelList[0]).PatternLoops);
+                Assert.Null(((SimLegatoChannel)device.ChannelList[2]).Pattern);
+                Assert.Contains("Invalid FIFO word:- '0x8001", messages);
+            }
+        }
+
+        [Fact]
+        public void PatternEditorKeepsEdgesApartAndNothingPastTheRepeat()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                IO_interface io = Panel(host, new List<string>()).Io(0);
+                Assert.Equal("", io.PatternNsCoarseHiLo(0, true));
+                Assert.Equal("", io.PatternNsCoarseHiLo(50, true));
+                Assert.Equal("", io.PatternNsFineMove(100, 130));
+                Assert.Equal("0H 13L", Events(io));
+                Assert.Equal("A transition cannot be set nearer than 40 ns to another transition.", io.PatternNsCoarseToggle(150));
+                Assert.Equal("A transition cannot be set nearer than 40 ns to another transition.", io.PatternNsFineMove(130, 20));
+                Assert.Equal("", io.PatternNsShiftFineOut(60, 50));
+                Assert.Equal("0H 18L", Events(io));
+                Assert.Equal("", io.PatternNsShiftFineIn(60, 30));
+                Assert.Equal("0H 15L", Events(io));
+                io.PatternEventsSetRepeat(300);
+                Assert.Equal("0H 15L 30L", Events(io));
+                Assert.Equal("Cannot set events after the end of a repeating pattern.", io.PatternNsCoarseToggle(400));
+                io.PatternEventsSetRepeat(0);
+                Assert.Equal("0H 15L", Events(io));
+                Assert.Equal(legato_engine.PatternEmptyBehavour.emptyFill, io.PatternEmptyMode());
+            }
+        }
+
+        [Fact]
+        public void CableDelayCompensationShiftsInputsAndAlignsOutputs()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                module_legato panel = Panel(host, new List<string>());
+                legato_io_setup[] rows = Rows(panel);
+                double[] cable = { 20e-9, 10e-9, 0, 3e-9, 0 };
+                for (int i = 0; i < rows.Length; i++)
+                    Find<TextBox>(rows[i], "cableDelayEdit").Text = (cable[i] * 1e9).ToString("#0.0");
+                SetInput(rows[1]);
+                SetInput(rows[3]);
+                Click(Find<CheckBox>(panel, "cableDelayCompEnable"));
+                Run(panel);
+                Block block = Acquire(panel, 20);
+                Tool(panel, "Stop").PerformClick();
+
+                // a BNC connection adds 1.9 ns to the channel's own delay; the cable is the rest
+                LegatoInfo info = Device(panel).Info;
+                Func<int, double> rx = i => cable[i] - info.ChannelList[i].RxDelay - 1.9e-9;
+                Func<int, double> tx = i => cable[i] - info.ChannelList[i].TxDelay - 1.9e-9;
+                // inputs: each edge comes earlier by the whole ns of its delay (the clock counts 10 ns)
+                foreach (int input in new[] { 1, 3 })
+                {
+                    long early = (long)Math.Round(rx(input) * 1e9);
+                    Assert.All(Times(block, input), t => Assert.Equal((ulong)((10 - early % 10) % 10), t % 10));
+                }
+                // outputs: each is held back so that all leave their cables 10 ns after the slowest
+                double latest = new[] { 0, 2, 4 }.Max(tx) + 10e-9;
+                for (int i = 0; i < rows.Length; i++)
+                    Assert.Equal(latest - tx(i), Device(panel).ChannelList[i].Delay, 15);
+                Assert.Equal(tx(0), panel.GetPropagationDelays[0], 15);
+            }
+        }
+
+        [Fact]
+        public void InputFunctionsNeedTwoRisingEdgesAndCountEveryEdge()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                module_legato panel = Panel(host, new List<string>());
+                legato_io_setup[] rows = Rows(panel);
+                foreach (int i in new[] { 0, 1, 2, 3 })
+                    SetInput(rows[i]);
+                panel.TimerTick(true);
+                List<ComboBox> functions = FunctionCombos(panel);
+                functions[0].SelectedItem = "Frequency";
+                functions[1].SelectedItem = "Period";
+                functions[2].SelectedItem = "Frequency";
+                legato_input_setup setup = Find<legato_input_setup>(panel, "legato_input_setup1");
+                setup.PrepareToRun(rows);
+
+                Func<int, ulong[], Block.InputList> input = (n, rising) => new Block.InputList
+                {
+                    ioNum = n, userName = "in" + n, timebaseNs = 10,
+                    inputData = rising.SelectMany(t => new[] { new Block.InputDataStruct_1_1 { state = true, nsTime = t }, new Block.InputDataStruct_1_1 { state = false, nsTime = t + 100 } }).ToArray()
+                };
+                Block block = new Block
+                {
+                    inputs = new[] { input(0, new ulong[] { 1000, 2000, 4000 }), input(1, new ulong[] { 1000, 2000, 4000 }), input(2, new ulong[] { 1000 }), input(3, new ulong[] { 5, 9 }) },
+                    functions = new List<Block.InputFuncStruct_1_1>()
+                };
+                setup.ProcessAcqData(block);
+                Assert.Equal(new[] { "in0 Frequency 666666.667 Hz True", "in1 Period 1.500 us True", "in2 Frequency - Hz False" },
+                    block.functions.Select(f => f.userName + " " + f.caption + " " + f.dispString + " " + f.dispUnits + " " + f.quality));
+                Assert.Equal(1500.0, block.functions[1].rawValue);
+
+                functions[3].SelectedItem = "Edge count";
+                setup.PrepareToRun(rows);
+                block.functions.Clear();
+                setup.ProcessAcqData(block);
+                Assert.Equal("4 edges", block.functions.Last().dispString + " " + block.functions.Last().dispUnits);
+            }
+        }
+
         private class Progress : IProgress
         {
             private readonly List<double> seen;

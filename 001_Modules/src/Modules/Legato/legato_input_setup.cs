@@ -13,7 +13,7 @@ namespace Modules.Legato
     /// </summary>
     public class legato_input_setup : UserControl
     {
-        public enum InputFunction { None, Frequency, Period, EdgeCount }
+        private enum InputFunction { None, Frequency, Period, EdgeCount }
         private static readonly string[] functionNames = { "None", "Frequency", "Period", "Edge count" };
 
         /// <summary>The controls of one input's row.</summary>
