@@ -58,7 +58,7 @@ namespace Tests
         private static SimLegato Device(module_legato panel) { return (SimLegato)Field<ILegato>(panel, "legatoI"); }
         private static legato_io_setup[] Rows(module_legato panel) { return Field<legato_io_setup[]>(panel, "ioChannels"); }
 
-        private static ToolStripButton Tool(module_legato panel, string text)
+        internal static ToolStripButton Tool(module_base panel, string text)
         {
             return Field<ToolStrip>(panel, "toolStrip1").Items.OfType<ToolStripButton>().Single(b => b.Text == text);
         }
@@ -71,7 +71,7 @@ namespace Tests
         }
 
         /// <summary>Presses Run; a refusal's message box is answered and fails the test.</summary>
-        private static void Run(module_legato panel)
+        internal static void Run(module_base panel)
         {
             using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
             {

@@ -1,42 +1,32 @@
 // Stand-in for the Legato timing I/O module (a device), as the sync server gives it: 5 BNC
 // channels, each with internal Tx and Rx delays of its own and a cable whose delay
-// MeasureTxRxDelay adds to them; a 10 ns clock that reads the Master Hub's clock once Sync has run;
-// the FPGA side of Fx2.cs. After a start, input channel c sees a square wave of (c+1) kHz, high for
-// the first half period. GetData hands out the stream for the time since the start: the data-start
-// token 0x8001, then for each input channel its marker 0x8008+c and run words (bit 15 set, bit 14
-// the level, bits 13..0 the length in ticks) for each whole run. The first word after the
-// data-start token is the word that was in the pipeline, which the reader discards. Output
-// channels keep the pattern words, initial state, LED and delay they are given.
+// MeasureTxRxDelay adds to them; the clock and start of SimSyncModule; the FPGA side of Fx2.cs.
+// After a start, input channel c sees a square wave of (c+1) kHz, high for the first half period.
+// GetData hands out the stream for the time since the start: the data-start token 0x8001, then for
+// each input channel its marker 0x8008+c and run words (bit 15 set, bit 14 the level, bits 13..0
+// the length in ticks) for each whole run. The first word after the data-start token is the word
+// that was in the pipeline, which the reader discards. Output channels keep the pattern words,
+// initial state, LED and delay they are given.
 using System;
-using System.Collections.Generic;
-using System.Diagnostics;
-using System.Runtime.InteropServices;
 
 namespace ixtabex_com.sync
 {
-    public class SimLegato : ILegato, @private.ILegato, @private.ILegatoIo
+    public class SimLegato : SimSyncModule, ILegato, @private.ILegato, @private.ILegatoIo
     {
         public const int ProductId = 0xFB12;
         public const int Channels = 5;
         private const ushort DataStart = 0x8001, ChannelMarker0 = 0x8008, RunWord = 0x8000, HighLevel = 0x4000;
         private const ulong MaxRun = 0x3FFF, ShortestRun = 16;   // a run word 0x8001..0x800F would read as a token
 
-        private readonly string serial;
-        private readonly Stopwatch clock = Stopwatch.StartNew();
         private readonly SimLegatoChannel[] channels = new SimLegatoChannel[Channels];
         private readonly LegatoInfo info;
         private readonly fiberbyte_com.fx2.SimFx2 fx2;
         private readonly fiberbyte_com.fx2.Slave slave;
-        private readonly object sync = new object();
-        private IMasterHub hub;
-        private bool running, dataStartSent;
-        private ulong startTick;
+        private bool dataStartSent;
         private readonly long[] edgesSent = new long[Channels];   // square-wave edges already handed out, per channel
-        private readonly Queue<ushort> pending = new Queue<ushort>();
 
-        public SimLegato(string serial)
+        public SimLegato(string serial) : base(serial)
         {
-            this.serial = serial;
             LegatoChannelInfo[] channelInfo = new LegatoChannelInfo[Channels];
             for (int c = 0; c < Channels; c++)
             {
@@ -56,10 +46,8 @@ namespace ixtabex_com.sync
             slave = new fiberbyte_com.fx2.Slave(new fiberbyte_com.fx2.SimInSync(GetCurrentTime));
         }
 
-        public DeviceSpeed Speed { get { return DeviceSpeed.HighSpeed; } }
         public LegatoInfo Info { get { return info; } }
         public ILegatoChannel[] ChannelList { get { return channels; } }
-        public bool IsPowerOn { get { return Stubs.SimDevices.Find(serial) != null; } }
         public bool IsFrontButtonPressed { get { return false; } }
 
         public @private.ILegatoIo Io { get { return this; } }
@@ -67,76 +55,10 @@ namespace ixtabex_com.sync
         public fiberbyte_com.fx2.Slave Fx2Slave { get { return slave; } }
         public @private.LegatoIoMeasurement IoMeasurement { get; set; }
 
-        /// <summary>Its own clock, or the Master Hub's once synced.</summary>
-        public ulong GetCurrentTime()
+        protected override void Started()
         {
-            if (hub != null)
-                return hub.GetCurrentTime();
-            long ticks = clock.ElapsedTicks, freq = Stopwatch.Frequency;
-            return (ulong)(ticks / freq * 100000000L + ticks % freq * 100000000L / freq);
-        }
-
-        public void Sync(IMasterHub masterHub, IProgress owner)
-        {
-            for (int step = 1; step <= 4; step++)
-            {
-                if (owner != null)
-                    owner.SetProgress(step / 4.0);
-            }
-            hub = masterHub;
-        }
-
-        /// <summary>Synced to a Master Hub that still answers.</summary>
-        public bool InSync
-        {
-            get
-            {
-                if (hub == null)
-                    return false;
-                try { hub.Check(); return true; }
-                catch (COMException) { return false; }
-            }
-        }
-
-        public void Start() { StartAt(GetCurrentTime()); }
-        public void PostponedStart(ulong the10NsTick) { StartAt(the10NsTick); }
-
-        private void StartAt(ulong tick)
-        {
-            lock (sync)
-            {
-                pending.Clear();
-                Array.Clear(edgesSent, 0, Channels);
-                dataStartSent = false;
-                startTick = tick;
-                running = true;
-            }
-        }
-
-        public void Stop()
-        {
-            lock (sync)
-            {
-                running = false;
-                pending.Clear();
-            }
-        }
-
-        public void GetData(ref byte[] buffer, ref uint nBytes)
-        {
-            lock (sync)
-            {
-                if (running)
-                    Produce();
-                int words = Math.Min(pending.Count, (int)(nBytes / 2));
-                for (int i = 0; i < words; i++)
-                {
-                    ushort word = pending.Dequeue();
-                    buffer[2 * i] = (byte)word;
-                    buffer[2 * i + 1] = (byte)(word >> 8);
-                }
-                nBytes = (uint)(words * 2);
-            }
+            Array.Clear(edgesSent, 0, Channels);
+            dataStartSent = false;
         }
 
         /// <summary>Tick of edge k of channel c's square wave of (c+1) kHz, from the start.</summary>
@@ -146,12 +68,8 @@ namespace ixtabex_com.sync
         }
 
         /// <summary>Queues the whole runs of each input channel that ended by now.</summary>
-        private void Produce()
+        protected override void Produce(ulong elapsed)
         {
-            ulong now = GetCurrentTime();
-            if (now < startTick)
-                return;
-            ulong elapsed = now - startTick;
             for (int c = 0; c < Channels; c++)
             {
                 if (channels[c].Io != LegatoIo.input || Edge(c, edgesSent[c] + 1) > elapsed)

@@ -10,7 +10,7 @@ namespace ixtabex_com.sync
 
     public interface ISystem
     {
-        /// <summary>The device object for a serial: IMasterHub for a Master Hub, ILegato for a Legato.</summary>
+        /// <summary>The device object for a serial: IMasterHub for a Master Hub, ILegato for a Legato, IDaq for a DAQ-2500X GII.</summary>
         object Create(string serialNumber);
     }
 
@@ -46,6 +46,8 @@ namespace ixtabex_com.sync
                     return new SimMasterHub(serialNumber);
                 case SimLegato.ProductId:
                     return new SimLegato(serialNumber);
+                case SimDaqGII.ProductId:
+                    return new SimDaqGII(serialNumber);
                 default:
                     throw new global::System.Runtime.InteropServices.COMException(
                         "No sync module with serial number '" + serialNumber + "' is connected.", unchecked((int)0x80004005));

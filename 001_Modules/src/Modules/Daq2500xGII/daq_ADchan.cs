@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml;
-using fiberbyte_com.sync;
+using ixtabex_com.sync;
 
 namespace Modules.Daq2500xGII
 {
@@ -574,7 +574,7 @@ namespace Modules.Daq2500xGII
                             }
                             else
                             {
-                                inputs[i].textBox.Text = "Input # " + i.ToString().PadLeft(2);
+                                inputs[i].textBox.Text = "Ch. " + index.ToString() + " / Inp. " + i.ToString().PadLeft(2);
                                 inputs[i].textBox.Tag = null;
                             }
                         }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Modules;
-using Com.Ixtabex.MessageForm;
+using static Com.Ixtabex.MessageForm;
 
 namespace Modules.Daq2500xGII
 {
