@@ -180,6 +180,28 @@ namespace Tests
             }
         }
     
+        [Fact]
+        public void ResetTestAndFocusAnswerTheUser()
+        {
+            using (new DeviceList(Bus))
+            using (Form host = new Form())
+            {
+                module_daq2500xGII panel = Panel(host, new List<string>());
+                FbUsbTree.IUsbDev node = Field<FbUsbTree.IUsbDev>(panel, "usbDev");
+                Assert.False(node.IsSelected());
+                Tool(panel, "Focus").PerformClick();
+                Assert.True(node.IsSelected());
+                using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, d.Text == "Module Reset" ? "Yes" : "OK")))
+                {
+                    Tool(panel, "Test").PerformClick();
+                    Run(panel);
+                    Tool(panel, "Reset").PerformClick();
+                    Assert.Equal(new[] { "Self Test:- Passed OK", "Are you sure you want to reset the module ?" }, dialogs.Seen);
+                }
+                Assert.Equal(module_base.ModState.modStateConfiguration, panel.ModuleState);
+            }
+        }
+
         private static int Pixels(daq_graph graph, System.Drawing.Color colour)
         {
             System.Drawing.Bitmap image = (System.Drawing.Bitmap)Field<PictureBox>(graph, "graphPictureBox").Image;
