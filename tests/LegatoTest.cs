@@ -64,7 +64,7 @@ namespace Tests
         }
 
         /// <summary>Answers a file dialog: the file name (its second box) and Open.</summary>
-        private static void OpenFile(Form dialog, string path)
+        internal static void OpenFile(Form dialog, string path)
         {
             Dialogs.All(dialog).OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = path;
             Dialogs.Press(dialog, "Open");

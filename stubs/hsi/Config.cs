@@ -48,10 +48,20 @@ namespace hsi
 
         public DaqConfig()
         {
-            SamplePeriod = 100000;
-            AcquisitionCyclesCount = 100;
             for (int ch = 0; ch < SimDaq.Channels; ch++)
                 channels.Add(new DaqChannelConfig());
+            Reset();
+        }
+
+        /// <summary>The settings after power-up; the objects that hold them stay the same.</summary>
+        internal void Reset()
+        {
+            SamplePeriod = 100000;
+            AcquisitionMode = 0;
+            AcquisitionCyclesCount = 100;
+            DioConfig.Reset();
+            foreach (DaqChannelConfig channel in channels)
+                channel.Reset();
         }
 
         public int SamplePeriod { get; set; }
@@ -103,7 +113,16 @@ namespace hsi
     internal class DaqChannelConfig : IDaqAnalogChannelConfig, IDaqTimeSlotsConfig
     {
         private readonly SlotConfig[] slots = { new SlotConfig(), new SlotConfig(), new SlotConfig(), new SlotConfig() };
-        public DaqChannelConfig() { Mode = DaqAnalogChannelMode.SingleEnded; }
+        public DaqChannelConfig() { Reset(); }
+
+        internal void Reset()
+        {
+            Mode = DaqAnalogChannelMode.SingleEnded;
+            GainSetting = 0;
+            Filter = false;
+            foreach (SlotConfig slot in slots)
+                slot.Input = 0;
+        }
         public DaqAnalogChannelMode Mode { get; set; }
         public int GainSetting { get; set; }
         public bool Filter { get; set; }
@@ -118,6 +137,15 @@ namespace hsi
     {
         private readonly BitConfig[] bits = new BitConfig[SimDaq.DioLines];
         public DioConfig() { for (int i = 0; i < bits.Length; i++) bits[i] = new BitConfig(); }
+
+        internal void Reset()
+        {
+            InputEnable = false;
+            AcquisitionOutput2 = 0;
+            AcquisitionOutputEnabled2 = false;
+            foreach (BitConfig bit in bits)
+                bit.Output = false;
+        }
         public bool InputEnable { get; set; }
         public int Count { get { return bits.Length; } }
         public IDaqDioBitConfig this[int index] { get { return bits[index]; } }

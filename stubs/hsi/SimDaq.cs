@@ -17,7 +17,7 @@ namespace hsi
 
         private readonly object sync = new object();
         private readonly DaqInfo info;
-        private DaqConfig config = new DaqConfig();
+        private readonly DaqConfig config = new DaqConfig();
         private DaqConfig running;              // the configuration the acquisition started with
         private readonly Stopwatch clock = new Stopwatch();
         private DateTime startDate;
@@ -127,7 +127,7 @@ namespace hsi
             lock (sync)
             {
                 Stop(null);
-                config = new DaqConfig();
+                config.Reset();
             }
         }
 

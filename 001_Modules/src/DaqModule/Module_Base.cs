@@ -1069,7 +1069,7 @@ namespace DaqModule
 		{
 			Com.Ixtabex.CommonSettings comSet = Com.Ixtabex.CommonSettings.Instance;
 			
-			if(comSet.syncSettings.SyncState() != Com.Ixtabex.Settings.SyncStates.Unavailable)
+			if(comSet.syncSettings.SyncState() != Com.Ixtabex.CommonSettings.SyncSettings.SyncStateEnum.syncStopped)
 			{
 				//start and stop are left to the sync unit when one is available
 				start = false;

@@ -1,7 +1,7 @@
 using System;
 
 using DaqModule;
-using Com.Ixtabex.MessageForm;
+using static Com.Ixtabex.MessageForm;
 
 namespace DaqModule {
     /// <summary>

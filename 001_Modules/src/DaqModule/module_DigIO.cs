@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Xml;
-using Module_Engine.Configuration;
+using static DaqModule.Module_Engine.Configuration;
 
 namespace DaqModule
 {
