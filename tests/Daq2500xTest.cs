@@ -181,7 +181,17 @@ namespace Tests
 
                 using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, d.Text == "Module Reset" ? "Yes" : "OK")))
                 {
-                    Thread.Sleep(1100);     // the buttons wait a second after an action
+                    // a continuous run goes on until Stop; the buttons wait a second after an action
+                    Select(inner, "acqModeCombo", "Continuous");
+                    Thread.Sleep(1100);
+                    panel.TimerTick(true);
+                    Assert.True(panel.RequestAction(this, module_base.ExternalActions.actStart));
+                    Thread.Sleep(1100);
+                    panel.TimerTick(true);
+                    Assert.Equal(hsi.DaqState.Running, inner.ModState);
+                    Assert.True(panel.RequestAction(this, module_base.ExternalActions.actStop));
+                    Assert.Equal(hsi.DaqState.Stopped, inner.ModState);
+                    Thread.Sleep(1100);
                     panel.TimerTick(true);
                     Assert.True(panel.RequestAction(this, module_base.ExternalActions.actTest));
                     Assert.True(panel.RequestAction(this, module_base.ExternalActions.actReset));
