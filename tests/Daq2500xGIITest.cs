@@ -316,9 +316,11 @@ namespace Tests
                 }
                 string[] lines = File.ReadAllLines(csvPath);
                 Assert.Equal("Start Ref," + blocks[0].startNs, lines[3]);
-                Assert.Equal(",Channel 0 Input 0,Channel 1 Input 0,Channel 2 Input 0,Channel 3 Input 0,Channel 3 Input 1", lines[5]);
-                Assert.Equal("Time (ns),Ch. 0 / Inp.  0,Ch. 1 / Inp.  0,Ch. 2 / Inp.  0,Ch. 3 / Inp.  0,Temp", lines[6]);
-                Dictionary<string, string[]> rows = lines.Skip(7).Select(l => l.Split(',')).ToDictionary(r => r[0]);
+                Assert.Equal(",DQ0081,DQ0081,DQ0081,DQ0081,DQ0081", lines[5]);
+                Assert.Equal(",Channel 0,Channel 1,Channel 2,Channel 3,Channel 3", lines[6]);
+                Assert.Equal(",Input 0,Input 0,Input 0,Input 0,Input 1", lines[7]);
+                Assert.Equal("Time (ns),Ch. 0 / Inp.  0,Ch. 1 / Inp.  0,Ch. 2 / Inp.  0,Ch. 3 / Inp.  0,Temp", lines[8]);
+                Dictionary<string, string[]> rows = lines.Skip(9).Select(l => l.Split(',')).ToDictionary(r => r[0]);
                 foreach (Block block in blocks)
                     for (int i = 0; i < block.signals.Length; i++)
                         foreach (module_daq2500xGII.SampleStruct_1_1 sample in block.signals[i].data)

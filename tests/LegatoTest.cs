@@ -514,9 +514,10 @@ namespace Tests
                 }
                 string[] lines = File.ReadAllLines(csvPath);
                 Assert.Equal("Start Ref," + blocks[0].startNs, lines[3]);
-                Assert.Equal(",Input 0,Input 1,Input 2,Input 3,Input 4", lines[6]);
-                Assert.Equal("Time (ns),I/O 1,I/O 2,I/O 3,I/O 4,I/O 5", lines[7]);
-                List<string[]> rowsOut = lines.Skip(8).Select(l => l.Split(',')).ToList();
+                Assert.Equal(",Channel 0,Channel 1,Channel 2,Channel 3,Channel 4", lines[6]);
+                Assert.Equal(",Input 0,Input 1,Input 2,Input 3,Input 4", lines[7]);
+                Assert.Equal("Time (ns),I/O 1,I/O 2,I/O 3,I/O 4,I/O 5", lines[8]);
+                List<string[]> rowsOut = lines.Skip(9).Select(l => l.Split(',')).ToList();
                 // each transition is a row at its time with the new level in its column
                 foreach (Block block in blocks)
                     foreach (int input in new[] { 1, 2 })

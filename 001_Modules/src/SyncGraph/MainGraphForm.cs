@@ -70,7 +70,7 @@ namespace SyncGraph
 		private double xScale = -1f;
 		private double yScale = -1f;
 		private System.Windows.Forms.Splitter splitter1;
-		[DllImport("Kernel32.dll")] public static extern bool QueryPerformanceFrequency(out long freq);
+		public static bool QueryPerformanceFrequency(out long freq) { freq = System.Diagnostics.Stopwatch.Frequency; return true; }
 		private Com.Ixtabex.MessageForm.MessageDelegate messDelegate = null;
 
 		private delegate bool BoolDelegate();
@@ -1588,7 +1588,7 @@ namespace SyncGraph
 		public bool NewData(object theData)
 		{
 			// if no data has arrived for a while, mark all signals offline
-            if (System.DateTime.Now.Subtract(lastDataRecievedTime).Seconds > 2)
+            if (System.DateTime.Now.Subtract(lastDataRecievedTime).TotalSeconds > 2)
 			{
 				// Runs on the UI thread. Each signal is re-based in AddSignalMapping when its next
 				// block arrives.
@@ -1712,7 +1712,7 @@ namespace SyncGraph
 						}
 						// Any online signal more than 2 s behind the newest is taken offline. It
 						// is resynced in AddSignalMapping when its data returns.
-						if (( signals[ctr].LatestNs < (tempTimeNsLatest - 2000000000) //2 seconds old
+						if (( signals[ctr].LatestNs + 2000000000 < tempTimeNsLatest //2 seconds old
 							)&&signals[ctr].OnLine)
 						{
 							signals[ctr].OnLine = false;
@@ -1835,6 +1835,7 @@ namespace SyncGraph
 			int sigNdx;
 			for(int ctr=0;ctr<theBlock.signals.Length;ctr++)
 			{
+				if (theBlock.signals[ctr].data.Length == 0) continue;
 				// find the corresponding signal structure
 				sigNdx = 
 					AddSignalMapping(theBlock.SerialString,theBlock.UserName,theBlock.signals[ctr].userName,
@@ -2250,7 +2251,7 @@ namespace SyncGraph
 							// Four extra points past the right edge carry the line to the border.
 							// The clip region hides the rest.
 							endIndex = signals[signalCtr].IncIndex(endIndex,4);	 // to be safe :)
-							if (startIndex == endIndex) break;
+							if (startIndex == endIndex) continue;
 
 							int diffIndex = signals[signalCtr].IndexDifference(startIndex,endIndex);
 							// When fewer than 20 points are in view, each point also gets a cross.
@@ -3337,7 +3338,7 @@ namespace SyncGraph
 				{
 					startIndex = signals[realNdx2En[sigCtr]].IndexFromTime(graphStartNs);
 					endIndex = signals[realNdx2En[sigCtr]].IndexFromTime(graphEndNs);
-					if (startIndex == endIndex) break;
+					if (startIndex == endIndex) continue;
 
 					DataPointStruct tempPt;
 					tempPt = signals[realNdx2En[sigCtr]].GetDataPoint(startIndex);
@@ -3373,7 +3374,7 @@ namespace SyncGraph
 				}
 
 				// fill out a "graph" of data
-				int picWidth = (int)Math.Round((double)(latestPt - earliestPt)/(double)shortestTimeBase);
+				int picWidth = (int)Math.Round((double)(latestPt - earliestPt)/(double)shortestTimeBase) + 1;
 				double[,] data = new double[enabledCtr,picWidth];
 				bool[,] dataPoints = new bool[enabledCtr,picWidth];
 				UInt64[] timeArray = new UInt64[picWidth];
@@ -3385,7 +3386,7 @@ namespace SyncGraph
 				{
 					startIndex = signals[realNdx2En[sigCtr]].IndexFromTime(graphStartNs);
 					endIndex = signals[realNdx2En[sigCtr]].IndexFromTime(graphEndNs);
-					if (startIndex == endIndex) break;
+					if (startIndex == endIndex) continue;
 
 					do
 					{

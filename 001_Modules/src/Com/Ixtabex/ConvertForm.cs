@@ -457,7 +457,7 @@ namespace Com.Ixtabex {
 				}
 
 			outFile.WriteLine();
-			outFile.Write("Time (s)" + listSep);
+			outFile.Write("Time (ns)" + listSep);
 
 			for (int i=0; i < source.Length; i++)
 				{
@@ -560,7 +560,7 @@ namespace Com.Ixtabex {
 						return;
 						}
 
-					Stream magStream = File.OpenRead(this.textBoxSource.Lines[i]);
+					FileStream magStream = File.OpenRead(this.textBoxSource.Lines[i]);
 					BinaryFormatter formatter = new BinaryFormatter();
 
 					GlobalFileHeader modHeader = (GlobalFileHeader)formatter.Deserialize(magStream);
@@ -675,7 +675,7 @@ namespace Com.Ixtabex {
 				// for each, convert to an intermediate file type 
 				for (int fileIndex = 0; fileIndex < this.textBoxSource.Lines.Length; fileIndex++)
 					{
-					Stream magStream = File.OpenRead(this.textBoxSource.Lines[fileIndex]);
+					FileStream magStream = File.OpenRead(this.textBoxSource.Lines[fileIndex]);
 					StreamWriter outFile = new StreamWriter(this.textBoxDest.Text + "_" + fileIndex.ToString());
 					BinaryFormatter formatter = new BinaryFormatter();
 

@@ -795,14 +795,19 @@ namespace Modules.Daq2500xGII
                 theCsvWriter.WriteLine();
                 theCsvWriter.WriteLine("Start Ref" + listSep + db.startNs.ToString());
 
-                string serials = "", inputs = "", names = "Time (ns)";
+                // module user name, serial, channel and input rows, then the signal names
+                string users = "", serials = "", chans = "", inputs = "", names = "Time (ns)";
                 foreach (DataBlock_1_1.SignalStruct_1_1 sig in db.signals)
                 {
+                    users += listSep + db.UserName;
                     serials += listSep + db.SerialString;
-                    inputs += listSep + "Channel " + sig.channelNum.ToString() + " Input " + sig.inputNum.ToString();
+                    chans += listSep + "Channel " + sig.channelNum.ToString();
+                    inputs += listSep + "Input " + sig.inputNum.ToString();
                     names += listSep + sig.userName;
                 }
+                theCsvWriter.WriteLine(users);
                 theCsvWriter.WriteLine(serials);
+                theCsvWriter.WriteLine(chans);
                 theCsvWriter.WriteLine(inputs);
                 theCsvWriter.WriteLine(names);
                 return true;
@@ -814,7 +819,7 @@ namespace Modules.Daq2500xGII
         }
 
         /// <summary>Reads one block and writes a row for each sample time, with the volts of the
-        /// signals sampled then and empty cells for the others.</summary>
+        /// signals sampled then and empty cells for the others, each cell ended by a separator.</summary>
         public bool LogFileDataToCSV(Stream theBinaryStream, StreamWriter theCsvWriter, BinaryFormatter theFormatter, string listSep)
         {
             try
@@ -838,7 +843,7 @@ namespace Modules.Daq2500xGII
                 }
                 foreach (KeyValuePair<ulong, string[]> row in rows)
                 {
-                    theCsvWriter.WriteLine(row.Key.ToString() + listSep + string.Join(listSep, row.Value));
+                    theCsvWriter.WriteLine(row.Key.ToString() + listSep + string.Join(listSep, row.Value) + listSep);
                 }
                 return true;
             }

@@ -1093,6 +1093,13 @@ namespace Modules.Legato
                                 }
                                 theCsvWriter.WriteLine("");
 
+                                // the channel row that ConvertForm's merge reads between the serial and input rows
+                                for (int i = 0; i < db.inputs.Length; i++)
+                                {
+                                    theCsvWriter.Write(listSep + "Channel " + db.inputs[i].ioNum.ToString());
+                                }
+                                theCsvWriter.WriteLine("");
+
                                 for (int i = 0; i < db.inputs.Length; i++)
                                 {
                                     theCsvWriter.Write(listSep + "Input " + db.inputs[i].ioNum.ToString());
