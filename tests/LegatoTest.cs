@@ -56,18 +56,18 @@ namespace Tests
         }
 
         private static SimLegato Device(module_legato panel) { return (SimLegato)Field<ILegato>(panel, "legatoI"); }
-        private static legato_io_setup[] Rows(module_legato panel) { return Field<legato_io_setup[]>(panel, "ioChannels"); }
+        internal static legato_io_setup[] Rows(module_legato panel) { return Field<legato_io_setup[]>(panel, "ioChannels"); }
 
         internal static ToolStripButton Tool(module_base panel, string text)
         {
             return Field<ToolStrip>(panel, "toolStrip1").Items.OfType<ToolStripButton>().Single(b => b.Text == text);
         }
 
-        /// <summary>Answers a file dialog: the file name (its second box) and Open.</summary>
-        internal static void OpenFile(Form dialog, string path)
+        /// <summary>Answers a file dialog: the file name (its second box) and Open, or Save.</summary>
+        internal static void OpenFile(Form dialog, string path, string button = "Open")
         {
             Dialogs.All(dialog).OfType<ComboBox>().Where(c => c.GetType() == typeof(ComboBox)).ElementAt(1).Text = path;
-            Dialogs.Press(dialog, "Open");
+            Dialogs.Press(dialog, button);
         }
 
         /// <summary>Presses Run; a refusal's message box is answered and fails the test.</summary>
@@ -80,7 +80,7 @@ namespace Tests
             }
         }
 
-        private static void SetInput(legato_io_setup row)
+        internal static void SetInput(legato_io_setup row)
         {
             Find<RadioButton>(row, "IoModeInRadio").Checked = true;
         }
@@ -393,7 +393,7 @@ namespace Tests
         }
 
         /// <summary>The Input Definition rows' function choices, in row order.</summary>
-        private static List<ComboBox> FunctionCombos(module_legato panel)
+        internal static List<ComboBox> FunctionCombos(module_legato panel)
         {
             return Dialogs.All(Find<legato_input_setup>(panel, "legato_input_setup1")).OfType<ComboBox>().ToList();
         }

@@ -467,7 +467,7 @@ namespace SyncGraph
 			{
 				if (nodeNeedsRefresh)
 					{
-					if (maxVolts == float.MaxValue)
+					if (maxVolts == float.MinValue)
 					{
 						node.Nodes[3].Text = "Max ----";
 					}
@@ -475,7 +475,7 @@ namespace SyncGraph
 					{
 						node.Nodes[3].Text = "+Peak = " + maxVolts.ToString("N3") + " volts";
 					}
-					if (minVolts == float.MinValue)
+					if (minVolts == float.MaxValue)
 					{
 						node.Nodes[4].Text = "Min ----";
 					}
@@ -3019,7 +3019,16 @@ namespace SyncGraph
 			String tempStr = trigLevelText.Text;
 			// Drops the V suffix this method appends, so the text can be parsed again.
 			tempStr = tempStr.Replace("V","");
-			float tempSingle = System.Convert.ToSingle(tempStr);
+			float tempSingle;
+			try
+			{
+				tempSingle = System.Convert.ToSingle(tempStr);
+			}
+			catch
+			{
+				// Text that does not convert, such as "" or "-", gives 0 V.
+				tempSingle = 0;
+			}
 			trigSettings.trigVolts=tempSingle;
 			trigLevelText.Text=tempSingle.ToString("N2")+" V";
 			// Skipped when called from the track, so the track's own value is not rewritten.
@@ -3483,7 +3492,7 @@ namespace SyncGraph
 			tempDiag.Filter="Bitmap file (*.bmp)|*.bmp";
 			if (tempDiag.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				this.pictureBoxGraph.Image.Save(tempDiag.FileName);
+				this.pictureBoxGraph.Image.Save(tempDiag.FileName, System.Drawing.Imaging.ImageFormat.Bmp);
 			}
 		}
 
@@ -3742,7 +3751,7 @@ namespace SyncGraph
 					tempPt.X = (int)((tempDataPt.nS - graphStartNs)*xScale + gLeft);
 					tempPt.Y = (int)(gBot-(tempVoltage - yDivMin)*yScale);
 					tempPt = pictureBoxGraph.PointToScreen(tempPt);
-					toolStripTextCursor.Text =  tempDataPt.volts.ToString("N3")+" volts @ "+tempDataPt.nS.ToString("N4")+" sec";
+					toolStripTextCursor.Text =  tempDataPt.volts.ToString("N3")+" volts @ "+(tempDataPt.nS/1e9).ToString("N4")+" sec";
 
 					// re-draw the cursor
 					if ((tempPt.X!= cursorPnt.X)||
