@@ -204,13 +204,7 @@ namespace Tests
 
         private static int Pixels(daq_graph graph, System.Drawing.Color colour)
         {
-            System.Drawing.Bitmap image = (System.Drawing.Bitmap)Field<PictureBox>(graph, "graphPictureBox").Image;
-            int count = 0;
-            for (int x = 0; image != null && x < image.Width; x++)
-                for (int y = 0; y < image.Height; y++)
-                    if (image.GetPixel(x, y).ToArgb() == colour.ToArgb())
-                        count++;
-            return count;
+            return DeviceList.Pixels(Field<PictureBox>(graph, "graphPictureBox").Image, colour);
         }
 
         private static object Scale(daq_graph graph, string name)

@@ -141,12 +141,7 @@ namespace Tests
             {
                 using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image))
                     Call(graph, "graphPanel_Paint", plot, new PaintEventArgs(g, new System.Drawing.Rectangle(0, 0, image.Width, image.Height)));
-                int count = 0;
-                for (int x = 0; x < image.Width; x++)
-                    for (int y = 0; y < image.Height; y++)
-                        if (image.GetPixel(x, y).ToArgb() == colour.ToArgb())
-                            count++;
-                return count;
+                return DeviceList.Pixels(image, colour);
             }
         }
 

@@ -105,6 +105,18 @@ namespace Tests
             return panel;
         }
 
+        /// <summary>How many pixels of a picture have this colour.</summary>
+        public static int Pixels(System.Drawing.Image image, System.Drawing.Color colour)
+        {
+            System.Drawing.Bitmap bitmap = (System.Drawing.Bitmap)image;
+            int count = 0;
+            for (int x = 0; bitmap != null && x < bitmap.Width; x++)
+                for (int y = 0; y < bitmap.Height; y++)
+                    if (bitmap.GetPixel(x, y).ToArgb() == colour.ToArgb())
+                        count++;
+            return count;
+        }
+
         public static string BuildFile(string name)
         {
             return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
