@@ -100,6 +100,7 @@ namespace Com.Ixtabex
 
         private void functionTree_AfterCheck(object sender, TreeViewEventArgs e)
         {
+            if (e.Node.Parent != null) return;      // only a module's tick counts
             string serial = (string)e.Node.Tag;
             untickedSerials.Remove(serial);
             if (!e.Node.Checked) untickedSerials.Add(serial);
