@@ -293,13 +293,12 @@ namespace Com.Ixtabex
                 path = path.Substring(0, num);
             }
             path += "\\doc";
-            // Throws if the doc folder does not exist.
-            string[] files = Directory.GetFiles(path, theFileName);
+            string[] files = Directory.Exists(path) ? Directory.GetFiles(path, theFileName) : new string[0];
             Array.Sort<string>(files);
             string result;
             if (files.Length == 0)
             {
-                // With no match the composed path is returned even though no such file exists.
+                // With no folder or no match the composed path is returned even though no such file exists.
                 result = path + "\\" + theFileName;
             }
             else

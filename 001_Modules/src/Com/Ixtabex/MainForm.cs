@@ -10,13 +10,13 @@ using System.IO;
 using System.Xml;
 using System.Runtime.InteropServices;
 using ixtabex_com.sync;
-using Com.Ixtabex.Modules;
-using Com.Ixtabex.SyncGraph;
-using Com.Ixtabex.Modules.MasterHub;
-using Com.Ixtabex.Modules.Daq2500xGII;
-using Com.Ixtabex.Modules.DAQ2500X;
-using Com.Ixtabex.Modules.Legato;
-using Com.Ixtabex.Modules.Board36;
+using Modules;
+using SyncGraph;
+using Modules.MasterHub;
+using Modules.Daq2500xGII;
+using Modules.DAQ2500X;
+using Modules.Legato;
+using Modules.Board36;
 
 
 namespace Com.Ixtabex
@@ -30,11 +30,9 @@ namespace Com.Ixtabex
         /// High-resolution counter. A difference of two readings divided by the frequency below
         /// gives seconds.
         /// </summary>
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceCounter(out long lpPerformanceCount);
+        private static bool QueryPerformanceCounter(out long lpPerformanceCount) { lpPerformanceCount = Stopwatch.GetTimestamp(); return true; }
 
-        [DllImport("Kernel32.dll")]
-        private static extern bool QueryPerformanceFrequency(out long lpFrequency);
+        private static bool QueryPerformanceFrequency(out long lpFrequency) { lpFrequency = Stopwatch.Frequency; return true; }
 
 
         private System.ComponentModel.IContainer components;
@@ -427,7 +425,7 @@ namespace Com.Ixtabex
             this.demoCheckBox = new System.Windows.Forms.CheckBox();
             this.demoRemoteStartBut = new System.Windows.Forms.Button();
             this.processorBarGraph = new Com.Ixtabex.BarGraph();
-            this.usbSelTreeView = new Com.Ixtabex.Modules.FbUsbTree();
+            this.usbSelTreeView = new Modules.FbUsbTree();
             ((System.ComponentModel.ISupportInitialize)(this.statusBarLoadedProj)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.statusBarMessage)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.statusBarTime)).BeginInit();
@@ -974,13 +972,13 @@ namespace Com.Ixtabex
             // 
             resources.ApplyResources(this.usbSelTreeView, "usbSelTreeView");
             this.usbSelTreeView.Name = "usbSelTreeView";
-            this.usbSelTreeView.IxtabexUsbTreeChanged += new Com.Ixtabex.Modules.FbUsbTree.IxtabexUsbTreeChangedEventHandler(this.usbSelTreeView_IxtabexUsbTreeChanged);
-            this.usbSelTreeView.IxtabexNodeEdited += new Com.Ixtabex.Modules.FbUsbTree.IxtabexNodeEditedEventHandler(this.usbSelTreeView_IxtabexNodeEdited);
-            this.usbSelTreeView.IxtabexNodeDeleted += new Com.Ixtabex.Modules.FbUsbTree.IxtabexNodeDeletedEventHandler(this.usbSelTreeView_IxtabexNodeDeleted);
-            this.usbSelTreeView.IxtabexSubNodeChanged += new Com.Ixtabex.Modules.FbUsbTree.IxtabexSubNodeChangedEventHandler(this.usbSelTreeView_IxtabexSubNodeChanged);
-            this.usbSelTreeView.IxtabexNodeSelected += new Com.Ixtabex.Modules.FbUsbTree.IxtabexNodeSelectedEventHandler(this.usbSelTreeView_IxtabexNodeSelected);
-            this.usbSelTreeView.IxtabexNodeAdded += new Com.Ixtabex.Modules.FbUsbTree.IxtabexNodeAddedEventHandler(this.usbSelTreeView_IxtabexNodeAdded);
-            this.usbSelTreeView.IxtabexNodeChecked += new Com.Ixtabex.Modules.FbUsbTree.IxtabexNodeCheckedEventHandler(this.usbSelTreeView_IxtabexNodeChecked);
+            this.usbSelTreeView.FiberbyteUsbTreeChanged += new Modules.FbUsbTree.FiberbyteUsbTreeChangedEventHandler(this.usbSelTreeView_IxtabexUsbTreeChanged);
+            this.usbSelTreeView.FiberbyteNodeEdited += new Modules.FbUsbTree.FiberbyteNodeEditedEventHandler(this.usbSelTreeView_IxtabexNodeEdited);
+            this.usbSelTreeView.FiberbyteNodeDeleted += new Modules.FbUsbTree.FiberbyteNodeDeletedEventHandler(this.usbSelTreeView_IxtabexNodeDeleted);
+            this.usbSelTreeView.FiberbyteSubNodeChanged += new Modules.FbUsbTree.FiberbyteSubNodeChangedEventHandler(this.usbSelTreeView_IxtabexSubNodeChanged);
+            this.usbSelTreeView.FiberbyteNodeSelected += new Modules.FbUsbTree.FiberbyteNodeSelectedEventHandler(this.usbSelTreeView_IxtabexNodeSelected);
+            this.usbSelTreeView.FiberbyteNodeAdded += new Modules.FbUsbTree.FiberbyteNodeAddedEventHandler(this.usbSelTreeView_IxtabexNodeAdded);
+            this.usbSelTreeView.FiberbyteNodeChecked += new Modules.FbUsbTree.FiberbyteNodeCheckedEventHandler(this.usbSelTreeView_IxtabexNodeChecked);
             // 
             // MainForm
             // 
@@ -2217,8 +2215,8 @@ namespace Com.Ixtabex
         private void mainMenuToolsFileConvert_Click(object sender, System.EventArgs e)
         {
             convertForm.Left = Control.MousePosition.X;
-            Point currPoint = new Point (toolBar.Top + toolBar.Height, 0);
-            convertForm.Top = toolBar.PointToScreen(currPoint).X;
+            Point currPoint = new Point (0, toolBar.Top + toolBar.Height);
+            convertForm.Top = toolBar.PointToScreen(currPoint).Y;
             convertForm.ShowDialog();
         }
 
@@ -2663,15 +2661,15 @@ namespace Com.Ixtabex
 
             if (saveFileDialog.ShowDialog() == DialogResult.OK)
             {
-                SaveXmlProject(saveFileDialog.FileName, xLoadedProj);
-                TheCommonSettings.SetLastProj(saveFileDialog.FileName);
-                this.ReDoLastProjSettings(TheCommonSettings);
-                
-            }
-            else
-            {
-                MessageBox.Show ("Error saving project", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-
+                if (SaveXmlProject(saveFileDialog.FileName, xLoadedProj))
+                {
+                    TheCommonSettings.SetLastProj(saveFileDialog.FileName);
+                    this.ReDoLastProjSettings(TheCommonSettings);
+                }
+                else
+                {
+                    MessageBox.Show ("Error saving project", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
             }
         }
 
@@ -2821,7 +2819,7 @@ namespace Com.Ixtabex
                     if ((oldProj != null) && (graphs != null)
                         && (graphs.GetType() == typeof(XmlElement)))
                     {
-                        mainNode.AppendChild(graphs);
+                        mainNode.AppendChild(xdoc.ImportNode(graphs, true));
                     }
                 }
 
@@ -2837,7 +2835,7 @@ namespace Com.Ixtabex
                     if ((oldProj != null) && (functions != null)
                         && (functions.GetType() == typeof(XmlElement)))
                     {
-                        mainNode.AppendChild(functions);
+                        mainNode.AppendChild(xdoc.ImportNode(functions, true));
                     }
                 }
 
@@ -2965,6 +2963,11 @@ namespace Com.Ixtabex
 
         private void mainMenuWindow2Module_Click(object sender, EventArgs e)
         {
+            if (modPanel_1 != null)
+            {
+                return;
+            }
+
             modSplitter1 = new Splitter();
             modSplitter1.Parent = modPanel;
             modSplitter1.Dock = DockStyle.Bottom;
@@ -3242,11 +3245,11 @@ namespace Com.Ixtabex
                     // Already displayed, only fill an empty second slot.
                     if ((modPanel_1 != null) && (modPanel_1.Controls.Count <= 0))
                     {
-                        FbUsbTree.IUsbDev goodDev = this.usbSelTreeView.NextIxtaBexDevice(theUsbDevice);
+                        FbUsbTree.IUsbDev goodDev = this.usbSelTreeView.NextFiberByteDevice(theUsbDevice);
 
                         if (goodDev == null)
                         {
-                            goodDev = this.usbSelTreeView.PrevIxtaBexDevice(theUsbDevice);
+                            goodDev = this.usbSelTreeView.PrevFiberByteDevice(theUsbDevice);
                         }
 
                         if (goodDev != null)
@@ -3334,9 +3337,9 @@ namespace Com.Ixtabex
                         }
 
                         // Put next Module in second slot.
-                        if (this.usbSelTreeView.NextIxtaBexDevice(theUsbDevice) != null)
+                        if (this.usbSelTreeView.NextFiberByteDevice(theUsbDevice) != null)
                         {
-                            FbUsbTree.IUsbDev nextDev = this.usbSelTreeView.NextIxtaBexDevice(theUsbDevice);
+                            FbUsbTree.IUsbDev nextDev = this.usbSelTreeView.NextFiberByteDevice(theUsbDevice);
                             activeMod = (module_base)nextDev.RefObject();
                             if ((modPanel_1.Controls.Count <= 0) ||
                                        (!((Control)modPanel_1.Controls[0]).Equals(activeMod)))
@@ -3345,10 +3348,10 @@ namespace Com.Ixtabex
                                 this.modPanel_1.Controls.Add((Control)activeMod);
                             }
                         }
-                        else if (this.usbSelTreeView.PrevIxtaBexDevice(theUsbDevice) != null)
+                        else if (this.usbSelTreeView.PrevFiberByteDevice(theUsbDevice) != null)
                         {
                             // Put previous Module in second slot.
-                            FbUsbTree.IUsbDev prevDev = this.usbSelTreeView.PrevIxtaBexDevice(theUsbDevice);
+                            FbUsbTree.IUsbDev prevDev = this.usbSelTreeView.PrevFiberByteDevice(theUsbDevice);
                             activeMod = (module_base)prevDev.RefObject();
                             if ((modPanel_1.Controls.Count <= 0) ||
                                        (!((Control)modPanel_1.Controls[0]).Equals(activeMod)))
@@ -3514,7 +3517,7 @@ namespace Com.Ixtabex
 
         private void demoRemoteStartBut_Click(object sender, EventArgs e)
         {
-            if (syncStartWin == null)
+            if ((syncStartWin == null) || (syncStartWin.IsDisposed))
             {
                 syncStartWin = new RemoteSyncStart();
             }

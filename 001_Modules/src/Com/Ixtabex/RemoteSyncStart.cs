@@ -13,14 +13,7 @@ using System.Windows.Forms;
 using Com.Ixtabex;
 
 using Modules;
-using Modules.FbUsbTree;
-
-using Com.Controlcenter3;
-using Com.Ixtabex.SyncDevice;
-
-using Com.Ixtabex.MemLib;
-using Com.Ixtabex.FileLib;
-using Com.Ixtabex.SocketLib;
+using static Modules.FbUsbTree;
 
 using Modules.MasterHub;
 
@@ -202,7 +195,7 @@ namespace Com.Ixtabex
 				
 				module_master_hub masterHub = null;
 				IUsbDev tl_module = mainForm.FindTopLevelMasterHub(out modules, out status);
-				if(tl_module.RefObject() is module_master_hub) {
+				if((tl_module != null) && (tl_module.RefObject() is module_master_hub)) {
 					masterHub = (module_master_hub)tl_module.RefObject();
 				}
 				if(masterHub == null) {
@@ -261,7 +254,7 @@ namespace Com.Ixtabex
 				
 				module_master_hub masterHub = null;
 				IUsbDev tl_module = mainForm.FindTopLevelMasterHub(out modules, out status);
-				if(tl_module.RefObject() is module_master_hub) {
+				if((tl_module != null) && (tl_module.RefObject() is module_master_hub)) {
 					masterHub = (module_master_hub)tl_module.RefObject();
 				}
 				if(masterHub == null) {
@@ -513,7 +506,7 @@ namespace Com.Ixtabex
 						List<module_base>    modules;
 						string               status;
 						IUsbDev tl_module = mainForm.FindTopLevelMasterHub(out modules, out status);
-						if(tl_module.RefObject() is module_master_hub) {
+						if((tl_module != null) && (tl_module.RefObject() is module_master_hub)) {
 							masterHub = (module_master_hub)tl_module.RefObject();
 						}
 						if(masterHub == null) {
@@ -532,7 +525,7 @@ namespace Com.Ixtabex
 							theSockId.thisSocket.Send(sendBuffer);
 						}
 					} else if(receivedData[0] == 'P') {
-						string rcvString    = "P"+mainForm.ConfirmSyncStart();
+						string rcvString    = "P"+(string)Invoke((Func<string>)mainForm.ConfirmSyncStart);
 						byte   []sendBuffer = Encoding.ASCII.GetBytes(rcvString);
 						theSockId.thisSocket.Send(sendBuffer);
 					} else if(receivedData[0] == 'S') {
@@ -543,15 +536,17 @@ namespace Com.Ixtabex
 						List<module_base>    modules;
 						string               status;
 						IUsbDev tl_module = mainForm.FindTopLevelMasterHub(out modules, out status);
-						if(tl_module.RefObject() is module_master_hub) {
+						if((tl_module != null) && (tl_module.RefObject() is module_master_hub)) {
 							masterHub = (module_master_hub)tl_module.RefObject();
 						}
 						if(masterHub == null) {
 							byte []sendBuffer   = Encoding.ASCII.GetBytes("XNo valid Master Hub");
 							theSockId.thisSocket.Send(sendBuffer);
 						} else {
-							mstrTick -= Convert.ToUInt64(offsetTotalText.Text);
-							status = mainForm.SyncStart(mstrTick);
+							status = (string)Invoke((Func<string>)delegate {
+								// The offset is signed: a slave clock ahead of the master's gives a negative one.
+								return mainForm.SyncStart((UInt64)((Int64)mstrTick - Convert.ToInt64(offsetTotalText.Text)));
+							});
 							
 							string rcvString    = "S"+status;
 							byte   []sendBuffer = Encoding.ASCII.GetBytes(rcvString);
@@ -560,7 +555,7 @@ namespace Com.Ixtabex
 					} else if(receivedData[0] == 'T') {
 						string status;
 
-						status = mainForm.SyncStop();
+						status = (string)Invoke((Func<string>)mainForm.SyncStop);
 
 						string rcvString    = "T"+status;
 						byte   []sendBuffer = Encoding.ASCII.GetBytes(rcvString);

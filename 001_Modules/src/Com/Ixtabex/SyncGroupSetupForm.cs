@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows.Forms;
 using Modules;
 
@@ -173,12 +174,13 @@ namespace Com.Ixtabex
         
         /// <summary>
         /// Applies rate, logging and delay compensation to sync-selected modules only. Each log
-        /// name gets "_" plus the module's UserName, so "Sync" with module "A" gives "Sync_A". The
-        /// rate is whole because DecimalPlaces is 0.
+        /// name gets "_" plus the module's UserName before its extension, so "Sync" with module "A"
+        /// gives "Sync_A" and "run.dab" gives "run_A.dab". The rate is whole because DecimalPlaces is 0.
         /// </summary>
         private void applyBut_Click(object sender, EventArgs e)
         {
             string error = "";
+            string logName = logFileNameEdit.Text;
             // cycle through each module
             for (int i = 0; i < modules.Count; i++)
             {
@@ -186,12 +188,12 @@ namespace Com.Ixtabex
                 if (modules[i].SyncSelected)
                 {
                     // wire up its settings
-                    error += modules[i].SetAcq((int)acqRateUpDn.Value,
-                        logFileCheck.Checked, logFileNameEdit.Text+"_"+ modules[i].UserName, outputDelayCompCheck.Checked);
-                    if (error != "")
-                        MessageBox.Show("Error setting modules:-\n" + error, "Error");
+                    error += modules[i].SetAcq((int)acqRateUpDn.Value, logFileCheck.Checked,
+                        Path.ChangeExtension(logName, null) + "_" + modules[i].UserName + Path.GetExtension(logName), outputDelayCompCheck.Checked);
                 }
             }
+            if (error != "")
+                MessageBox.Show("Error setting modules:-\n" + error, "Error");
         }
     }
 }
