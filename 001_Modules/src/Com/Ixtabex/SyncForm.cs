@@ -129,6 +129,15 @@ namespace Com.Ixtabex
                 Hide();
         }
 
+        /// <summary>Mono disables every window that already has a handle while a dialog runs, and this
+        /// reused one has one from its earlier showing, so it is enabled again as the dialog.</summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible && Modal)
+                Enabled = true;
+        }
+
         /// <summary>The window is reused, so closing a shown (not modal) one only hides it.</summary>
         private void SyncForm_FormClosing(object sender, FormClosingEventArgs e)
         {
