@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -85,6 +86,40 @@ namespace Tests
         public void Open(string menu)
         {
             typeof(MenuItem).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Menu(menu), new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>Answers a file dialog with the path, and what that opens with OK.</summary>
+        public static Dialogs FileAnswer(string path, string button)
+        {
+            return new Dialogs((d, m) =>
+            {
+                if (Dialogs.All(d).OfType<Button>().Any(b => b.Text == button))
+                    OpenFile(d, path, button);
+                else
+                    Dialogs.Press(d, "OK");
+            });
+        }
+
+        /// <summary>A sysfs of one USB host controller (vendor 8086, device a36d) for the WMI stand-in, while used.</summary>
+        public static IDisposable Sysfs()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "sysfs" + Guid.NewGuid().ToString("N"));
+            string dev = Path.Combine(root, "bus/pci/devices/0000:00:14.0");
+            Directory.CreateDirectory(dev);
+            File.WriteAllText(Path.Combine(dev, "class"), "0x0c0330\n");
+            File.WriteAllText(Path.Combine(dev, "vendor"), "0x8086\n");
+            File.WriteAllText(Path.Combine(dev, "device"), "0xa36d\n");
+            Directory.CreateDirectory(Path.Combine(root, "bus/pci/devices/0000:00:02.0"));
+            File.WriteAllText(Path.Combine(root, "bus/pci/devices/0000:00:02.0/class"), "0x030000\n");
+            Environment.SetEnvironmentVariable("SIM_SYSFS", root);
+            return new Undo(() => { Environment.SetEnvironmentVariable("SIM_SYSFS", null); Directory.Delete(root, true); });
+        }
+
+        public sealed class Undo : IDisposable
+        {
+            private readonly Action undo;
+            public Undo(Action undo) { this.undo = undo; }
+            public void Dispose() { undo(); }
         }
 
         /// <summary>One tick of the main timer.</summary>
@@ -331,6 +366,11 @@ namespace Tests
         {
             using (ControlProgram program = new ControlProgram())
             {
+                using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
+                {
+                    program.Press("toolBarButtonSyncReSync");
+                    Assert.Equal(new[] { "No Sync-capable devices selected for synchronisation." }, dialogs.Seen);
+                }
                 program.CheckForSync();
                 module_base legato = program.Module<module_base>("LG0091");
                 legato.ClearSyncDelayTime();
@@ -367,6 +407,362 @@ namespace Tests
                 Assert.Equal(Path.Combine(dir, "run_LG0091.dab"), Find<TextBox>(program.Module<module_base>("LG0091"), "logFileNameEdit").Text);
                 Assert.Equal(Path.Combine(dir, "run_DQ0091.dab"), Find<TextBox>(program.Module<module_base>("DQ0091"), "logFileNameEdit").Text);
                 Assert.Equal(5000, Find<NumericUpDown>(program.Module<module_base>("DQ0091"), "sampleRateUpDn").Value);
+            }
+        }
+    
+        [Fact]
+        public void ProjectSaveLoadAndRecentListBringBackModuleAndFunctionSettings()
+        {
+            string proj = Path.Combine(Path.GetTempPath(), "proj" + Guid.NewGuid().ToString("N") + ".fpr");
+            using (ControlProgram program = new ControlProgram())
+            {
+                module_base daq = program.Module<module_base>("DQ0091");
+                NumericUpDown rate = Find<NumericUpDown>(daq, "sampleRateUpDn");
+                rate.Value = 5000;
+                program.Press("toolBarButtonFunctionAll");
+                TreeView functions = Field<TreeView>(Field<MainFunctionForm>(program.Form, "mainFunctionForm"), "functionTree");
+                functions.Nodes.Cast<TreeNode>().Single(n => (string)n.Tag == "DQ0091").Checked = false;
+                using (Dialogs dialogs = ControlProgram.FileAnswer(proj, "Save"))
+                {
+                    program.Menu("mainMenuFileSaveProj").PerformClick();
+                    Assert.Single(dialogs.Seen);
+                }
+                XmlDocument saved = new XmlDocument();
+                saved.Load(proj);
+                Assert.Equal("5000", saved.SelectSingleNode("/MainSettings/Modules/Module[SerialNum='DQ0091']/SampleRate").InnerText);
+                Assert.Equal("False", saved.SelectSingleNode("/MainSettings/MainFunctions/Module[SerialNum='DQ0091']/Enabled").InnerText);
+                Assert.Equal(proj, program.Menu("mainMenuFileLastProj0").Text);
+                Assert.Equal(proj, Field<StatusBarPanel>(program.Form, "statusBarLoadedProj").Text);
+
+                rate.Value = 1000;
+                functions.Nodes.Cast<TreeNode>().Single(n => (string)n.Tag == "DQ0091").Checked = true;
+                using (Dialogs dialogs = ControlProgram.FileAnswer(proj, "Open"))
+                {
+                    program.Menu("mainMenuFileLoadSet").PerformClick();
+                    Assert.Single(dialogs.Seen);
+                }
+                Assert.Equal(5000, rate.Value);
+                Assert.False(functions.Nodes.Cast<TreeNode>().Single(n => (string)n.Tag == "DQ0091").Checked);
+
+                rate.Value = 1000;
+                program.Menu("mainMenuFileLastProj0").PerformClick();
+                Assert.Equal(5000, rate.Value);
+
+                // a cancelled save is no error
+                using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "Cancel")))
+                {
+                    program.Menu("mainMenuFileSaveProj").PerformClick();
+                    Assert.Single(dialogs.Seen);
+                }
+            }
+            File.Delete(proj);
+        }
+
+        [Fact]
+        public void FileConvertOpensBelowTheToolbar()
+        {
+            using (ControlProgram program = new ControlProgram())
+            {
+                int top = -1;
+                using (Dialogs dialogs = new Dialogs((d, m) => { top = d.Top; d.Close(); }))
+                    program.Press("toolBarButtonConvert");
+                ToolBar toolBar = Field<ToolBar>(program.Form, "toolBar");
+                Assert.Equal(toolBar.PointToScreen(new System.Drawing.Point(0, toolBar.Height)).Y, top);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticsLogHoldsTheModulesMessagesAndHostControllers()
+        {
+            string log = Path.Combine(Path.GetTempPath(), "diag" + Guid.NewGuid().ToString("N") + ".xml");
+            using (ControlProgram.Sysfs())
+            using (ControlProgram program = new ControlProgram())
+            {
+                program.Form.AddMessage_LocalThread(program.Form, "Test:- a message");
+                using (Dialogs dialogs = ControlProgram.FileAnswer(log, "Save"))
+                {
+                    program.Menu("mainMenuToolsDiagLog").PerformClick();
+                    Assert.Equal("Created file :- " + log, dialogs.Seen.Last());
+                }
+                XmlDocument saved = new XmlDocument();
+                saved.Load(log);
+                Assert.Equal(ControlProgram.Bus.Select(l => l.Split(' ')[0]).OrderBy(n => n),
+                    saved.SelectNodes("/Application/Modules/Module/SerialNumber").Cast<XmlNode>().Select(n => n.InnerText).OrderBy(n => n));
+                Assert.Contains("Test:- a message", saved.SelectNodes("/Application/Errors/Error/ErrorText").Cast<XmlNode>().Select(n => n.InnerText));
+                Assert.Equal(new[] { "PCI\\VEN_8086&DEV_A36D" }, saved.SelectNodes("/Application/WMI/HostControllers/HostController/Name").Cast<XmlNode>().Select(n => n.InnerText));
+            }
+            File.Delete(log);
+        }
+
+        [Fact]
+        public void HardwareCompatibilityWarnsOfAListedControllerFromTheMenuAndAtFirstStart()
+        {
+            string config = Path.Combine(System.Windows.Forms.Application.StartupPath, "controlcenter_config.xml");
+            string shipped = File.ReadAllText(config);
+            using (ControlProgram.Sysfs())
+            using (ControlProgram program = new ControlProgram())
+            using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
+            {
+                program.Menu("mainMenuToolsHardCompat").PerformClick();
+                Assert.Equal(new[] { "No known hardware incompatibilities found" }, dialogs.Seen);
+                Call(program.Form, "mainMenuToolsHardCompat_Click", null, EventArgs.Empty);
+                Assert.Single(dialogs.Seen);
+
+                try
+                {
+                    File.WriteAllText(config, shipped.Replace("<Controllers>", "<Controllers><Controller>PCI\\VEN_8086&amp;DEV_A36D</Controller><Controller>PCI\\VEN_1234&amp;DEV_0001</Controller>"));
+                    program.Menu("mainMenuToolsHardCompat").PerformClick();
+                    Call(program.Form, "mainMenuToolsHardCompat_Click", null, EventArgs.Empty);
+                }
+                finally
+                {
+                    File.WriteAllText(config, shipped);
+                }
+                string warning = "These USB host controllers are known to give problems with the modules:\n\rPCI\\VEN_8086&DEV_A36D\n\r";
+                Assert.Equal(new[] { warning, warning }, dialogs.Seen.Skip(1));
+            }
+        }
+    
+        [Fact]
+        public void MainGraphAndFunctionAreFedLiveAndTheMessagesButtonBlinks()
+        {
+            using (ControlProgram program = new ControlProgram())
+            {
+                program.CheckForSync();
+                program.Press("toolBarButtonGraphAll");
+                program.Press("toolBarButtonFunctionAll");
+                FunctionCombos(program.Module<module_legato>("LG0091"))[0].SelectedItem = "Frequency";
+                program.Press("toolBarButtonSyncRun");
+                SyncGraph.MainGraphForm graph = Field<SyncGraph.MainGraphForm>(program.Form, "mainGraphForm");
+                TreeView signals = Field<TreeView>(graph, "treeViewSignals");
+                TreeView functions = Field<TreeView>(Field<MainFunctionForm>(program.Form, "mainFunctionForm"), "functionTree");
+                Assert.True(DeviceList.Pump(() => signals.Nodes.Count > 0, 10));
+                Assert.True(DeviceList.Pump(() => { program.Tick(); return functions.Nodes.Cast<TreeNode>().Single(n => (string)n.Tag == "LG0091").Nodes.Cast<TreeNode>().Any(n => n.Text.Contains("Hz")); }, 10));
+                program.Press("toolBarButtonSyncStop");
+
+                ToolBarButton messages = Field<ToolBarButton>(program.Form, "toolBarButtonMessages");
+                Field<MessageForm>(program.Form, "messagesForm").ListMessages.Items.Clear();
+                program.Tick();
+                Assert.Equal(8, messages.ImageIndex);
+                program.Form.AddMessage_LocalThread(program.Form, "Test:- a message");
+                program.Tick();
+                Assert.Equal(9, messages.ImageIndex);
+                program.Tick();
+                Assert.Equal(8, messages.ImageIndex);
+                program.Press("toolBarButtonMessages");
+                Assert.True(Field<MessageForm>(program.Form, "messagesForm").Visible);
+            }
+        }
+
+        [Fact]
+        public void HelpOpensTheManualsFromTheDocFolderOrSaysWhatIsMissing()
+        {
+            string doc = Path.Combine(System.Windows.Forms.Application.StartupPath, "doc");
+            using (ControlProgram program = new ControlProgram())
+            {
+                string[] items = { "mainMenuHelpGettingStarted", "mainMenuHelpMasterHubManual", "mainMenuHelpDaqManual", "mainMenuHelpLegatoManual", "mainMenuHelpFeedBack" };
+                using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
+                {
+                    foreach (string item in items)
+                        program.Menu(item).PerformClick();
+                    Assert.Equal(5, dialogs.Seen.Count);
+                    Assert.All(dialogs.Seen.Take(4), m => Assert.StartsWith("Could not find manual", m));
+                    Assert.StartsWith("Could not find document", dialogs.Seen[4]);
+                }
+
+                // with the Legato manual in the doc folder, the item opens it in the desktop's viewer
+                string bin = Path.Combine(Path.GetTempPath(), "viewer" + Guid.NewGuid().ToString("N"));
+                string opened = Path.Combine(bin, "opened");
+                Directory.CreateDirectory(bin);
+                File.WriteAllText(Path.Combine(bin, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
+                Process.Start(new ProcessStartInfo("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"") { UseShellExecute = false }).WaitForExit();
+                string path = Environment.GetEnvironmentVariable("PATH");
+                Directory.CreateDirectory(doc);
+                File.WriteAllText(Path.Combine(doc, "utd-2100_users_manual_v1.pdf"), "manual");
+                try
+                {
+                    Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+                    using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
+                    {
+                        program.Menu("mainMenuHelpLegatoManual").PerformClick();
+                        Assert.Empty(dialogs.Seen);
+                    }
+                    Assert.True(DeviceList.Pump(() => File.Exists(opened), 10));
+                    Assert.EndsWith("utd-2100_users_manual_v1.pdf", File.ReadAllText(opened).Trim());
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PATH", path);
+                    Directory.Delete(doc, true);
+                    Directory.Delete(bin, true);
+                }
+
+                string about = null;
+                using (Dialogs dialogs = new Dialogs((d, m) => { about = string.Join("|", Dialogs.All(d).OfType<Label>().Select(l => l.Text)); Dialogs.Press(d, "OK"); }))
+                    program.Press("toolBarButtonAbout");
+                CommonSettings settings = CommonSettings.Instance;
+                Assert.Equal("Ixtabex Control Center\nVersion 1.0.0|" + settings.IxtaBexEMailAddr + "|" + settings.IxtaBexWebAddr, about);
+            }
+        }
+
+        [Fact]
+        public void DiagnosticsShowTheirFiguresTheHostControllersAndTheCrashTest()
+        {
+            using (ControlProgram.Sysfs())
+            using (ControlProgram program = new ControlProgram("-ShowIxtabexOptions"))
+            {
+                program.Menu("mainMenuDiagnosticsForm").PerformClick();
+                DiagnosticsForm diagnostics = Field<DiagnosticsForm>(program.Form, "diagForm");
+                Field<Label>(diagnostics, "backTimerSecsLabel").Text = "";
+                program.Tick();
+                Assert.Matches(@"^\d+\.\d\d$", Field<Label>(diagnostics, "backTimerSecsLabel").Text);
+
+                program.Menu("mainMenuDiagnosticsWmi").PerformClick();
+                WMI_Library.formWMI wmi = System.Windows.Forms.Application.OpenForms.OfType<WMI_Library.formWMI>().Single();
+                Assert.Equal("PCI\\VEN_8086&DEV_A36D", Field<ListView>(wmi, "controllerList").Items[0].Text);
+                wmi.Close();
+
+                // the crash test throws from its click into the message loop, whose unhandled-exception
+                // handler shows it (a dialog on Windows, printed under Mono), and the program goes on
+                Assert.Throws<DivideByZeroException>(() => program.Menu("menuItem7").PerformClick());
+                program.Tick();
+                Assert.False(program.Form.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void DemoCheckBoxSetsLegatoDemoModeAndTheClockDemoShowsEachModulesClock()
+        {
+            using (ControlProgram program = new ControlProgram("-ShowIxtabexOptions"))
+            {
+                module_legato legato = program.Module<module_legato>("LG0091");
+                Click(Field<CheckBox>(program.Form, "demoCheckBox"));
+                Assert.Equal("LG0091 (Demo mode)", Field<Label>(legato, "label").Text);
+
+                Field<Button>(program.Form, "demoBut").PerformClick();
+                syncClockDemo demo = System.Windows.Forms.Application.OpenForms.OfType<syncClockDemo>().Single();
+                ListView clocks = Field<ListView>(demo, "clockList");
+                Assert.Equal(ControlProgram.Bus.Length, clocks.Items.Count);
+                ulong hub = program.Module<module_base>("MH0091GS").GetCurrent10NsTick();
+                Func<string, ulong> clock = serial => ulong.Parse(clocks.Items.Cast<ListViewItem>().Single(i => i.Text == serial).SubItems[1].Text);
+                Assert.True(DeviceList.Pump(() => clock("LG0091") > hub, 5));
+                // the modules synced to the hub count its clock
+                Assert.InRange((long)(clock("LG0091") - clock("MH0091GS")), -5000000L, 5000000L);
+                Assert.InRange((long)(clock("DQ0091") - clock("MH0091GS")), -5000000L, 5000000L);
+                Assert.Equal("0", clocks.Items.Cast<ListViewItem>().Single(i => i.Text == "BD0091").SubItems[1].Text);
+                demo.Close();
+            }
+        }
+    
+        [Fact]
+        public void TheTopLevelMasterHubIsTheOneOfEveryCheckedModule()
+        {
+            using (ControlProgram program = new ControlProgram())
+            {
+                List<module_base> list;
+                string error;
+                Assert.Null(program.Form.FindTopLevelMasterHub(out list, out error));
+                Assert.Empty(list);
+
+                // a Legato on the root hub, outside any Master Hub
+                program.Devices.Write(ControlProgram.Bus.Concat(new[] { "LG0092 FB12 - 3" }).ToArray());
+                Assert.True(DeviceList.Pump(() => program.Module<module_base>("LG0092") != null, 20));
+                program.Node("LG0092").Checked = true;
+                FbUsbTree.IUsbDev top = program.Form.FindTopLevelMasterHub(out list, out error);
+                Assert.Null(top.Parent());
+                Assert.Equal(new[] { "LG0092" }, list.Select(m => m.SerialString));
+                Assert.Equal("", error);
+
+                program.Node("LG0092").Checked = false;
+                program.Node("DQ0091").Checked = true;
+                program.Node("LG0091").Checked = true;
+                top = program.Form.FindTopLevelMasterHub(out list, out error);
+                Assert.Same(program.Module<module_base>("MH0091GS"), top.RefObject());
+                Assert.Equal(new[] { "LG0091", "DQ0091" }, list.Select(m => m.SerialString));
+                Assert.Equal("", error);
+
+                program.Node("LG0092").Checked = true;
+                program.Form.FindTopLevelMasterHub(out list, out error);
+                Assert.Equal("Selected units are attached to more than one top-level Master Hub.", error);
+            }
+        }
+
+        [Fact]
+        public void AProjectSavedWithoutTheGraphOrFunctionWindowKeepsTheLoadedOnesSettings()
+        {
+            string proj = Path.Combine(Path.GetTempPath(), "proj" + Guid.NewGuid().ToString("N") + ".fpr");
+            string again = Path.ChangeExtension(proj, ".2.fpr");
+            File.WriteAllText(proj, "<?xml version='1.0'?><MainSettings><Modules><Module><SerialNum>DQ0091</SerialNum><SampleRate>2000</SampleRate></Module></Modules>"
+                + "<MainGraphs><Graph><Signals /><Marker>7</Marker></Graph></MainGraphs><MainFunctions><Module><SerialNum>LG0091</SerialNum><Enabled>False</Enabled></Module></MainFunctions></MainSettings>");
+            using (ControlProgram program = new ControlProgram())
+            {
+                Assert.False((bool)Call(program.Form, "LoadXmlProject", proj + ".missing"));
+                Assert.True((bool)Call(program.Form, "LoadXmlProject", proj));
+                Assert.Equal(2000, Find<NumericUpDown>(program.Module<module_base>("DQ0091"), "sampleRateUpDn").Value);
+                Assert.True((bool)Call(program.Form, "SaveXmlProject", again, Field<XmlDocument>(program.Form, "xLoadedProj")));
+            }
+            XmlDocument saved = new XmlDocument();
+            saved.Load(again);
+            Assert.Equal("Ixtabex DAQ project", saved.SelectSingleNode("/comment()").Value);
+            Assert.Equal("2000", saved.SelectSingleNode("/MainSettings/Modules/Module[SerialNum='DQ0091']/SampleRate").InnerText);
+            Assert.Equal("7", saved.SelectSingleNode("/MainSettings/MainGraphs/Graph/Marker").InnerText);
+            Assert.Equal("False", saved.SelectSingleNode("/MainSettings/MainFunctions/Module[SerialNum='LG0091']/Enabled").InnerText);
+            File.Delete(proj);
+            File.Delete(again);
+        }
+
+        [Fact]
+        public void KnownErrorsAreIgnoredOrShownOnceTrappedAndOthersShown()
+        {
+            using (ControlProgram program = new ControlProgram())
+            {
+                object daqPanel = Field<object>(program.Module<module_base>("DX0091"), "daqPanel");
+                Assert.Equal("DaqModule.Module_Base", daqPanel.GetType().FullName);
+                MessageForm messages = Field<MessageForm>(program.Form, "messagesForm");
+                messages.ListMessages.Items.Clear();
+
+                program.Form.AddMessage_LocalThread(daqPanel, "TimerTick:- ignored");
+                program.Form.AddMessage_LocalThread(program.Form, "TimerSync:- ignored");
+                Assert.Empty(program.Messages);
+
+                // a known error repeated fast is shown until its rate traps it, then once in a summary
+                for (int i = 0; i < 5; i++)
+                    program.Form.AddMessage_LocalThread(daqPanel, "Module Error:- " + i);
+                Assert.Equal(new[] { "Module Error:- 0", "Module Error:- 1", "Module is in error mode, please reset it." }, program.Messages);
+
+                messages.ListMessages.Items.Clear();
+                program.Form.AddMessage_LocalThread(program.Module<module_base>("LG0091"), "TimerTick:- shown");
+                program.Form.AddMessage_LocalThread(daqPanel, "Other:- shown");
+                Assert.Equal(new[] { "TimerTick:- shown", "Other:- shown" }, program.Messages);
+                Assert.Equal("Error : Other:- shown", Field<StatusBarPanel>(program.Form, "statusBarMessage").Text);
+            }
+        }
+
+        [Fact]
+        public void SyncFormSyncsToTheHubAndReportsAModuleThatCannotSync()
+        {
+            using (ControlProgram program = new ControlProgram())
+            using (SyncForm sync = new SyncForm())
+            {
+                List<string> messages = new List<string>();
+                module_base legato = program.Module<module_base>("LG0091"), daq = program.Module<module_base>("DQ0091");
+                legato.ClearSyncDelayTime();
+                daq.ClearSyncDelayTime();
+                sync.Setup(program.Module<module_master_hub>("MH0091GS"), new List<module_base> { legato, daq }, (o, m) => messages.Add(m));
+                sync.Show();
+                Assert.True(sync.SyncAuto());
+                program.Tick();
+                Assert.True(legato.Synced);
+                Assert.True(daq.Synced);
+                Assert.Equal(Field<ProgressBar>(sync, "progressBar").Maximum, Field<ProgressBar>(sync, "progressBar").Value);
+                Assert.Empty(messages);
+
+                sync.Setup(null, new List<module_base> { program.Module<module_base>("BD0091") }, (o, m) => messages.Add(m));
+                Assert.False(sync.SyncAuto());
+                Assert.Equal(new[] { "Sync:- Module BD0091 could not be synced" }, messages);
+                Assert.Equal("1 of 1 module(s) failed to sync", Field<Label>(sync, "statusLabel").Text);
+                sync.Close();
+                Assert.False(sync.IsDisposed);
             }
         }
     }

@@ -34,6 +34,23 @@ namespace Com.Ixtabex
 
         private static bool QueryPerformanceFrequency(out long lpFrequency) { lpFrequency = Stopwatch.Frequency; return true; }
 
+        /// <summary>Opens a document in its viewer: the shell's file association, or xdg-open on Linux,
+        /// where Mono's shell runs only programs.</summary>
+        private static void OpenDocument(string document)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + document + "\"") { UseShellExecute = false });
+            else
+                Process.Start(document);
+        }
+
+        /// <summary>The COM server's type, or null where the runtime has no COM activation (Mono).</summary>
+        private static Type GetTypeFromProgID(string progID, string server, bool throwOnError)
+        {
+            try { return Type.GetTypeFromProgID(progID, server, throwOnError); }
+            catch (NotImplementedException) { return null; }
+        }
+
 
         private System.ComponentModel.IContainer components;
 
@@ -2250,7 +2267,7 @@ namespace Com.Ixtabex
                 node1.InnerText = Application.ProductVersion;
 
 
-                Type comType = System.Type.GetTypeFromProgID (TheCommonSettings.ComServerProgID, "localhost", false);
+                Type comType = GetTypeFromProgID (TheCommonSettings.ComServerProgID, "localhost", false);
                 
                 if (comType != null)
                 {
@@ -2572,7 +2589,7 @@ namespace Com.Ixtabex
             try
             {
 
-                Process.Start(fileName);
+                OpenDocument(fileName);
 
             }
             catch (Exception fileE)
@@ -2597,7 +2614,7 @@ namespace Com.Ixtabex
 
             try
             {
-                Process.Start(fileName);
+                OpenDocument(fileName);
 
             }
             catch (Exception fileE)

@@ -280,7 +280,7 @@ namespace Modules.Legato
 
         public Boolean DemoMode()
         {
-            return false;
+            return LegatoPrivate.IoMeasurement == LegatoIoMeasurement.IoCtrlDisconnected;
         }
         public void SetDemoMode(Boolean setDemo)
         {
