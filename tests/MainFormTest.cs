@@ -578,7 +578,8 @@ namespace Tests
                 Process.Start(new ProcessStartInfo("chmod", "+x \"" + Path.Combine(bin, "xdg-open") + "\"") { UseShellExecute = false }).WaitForExit();
                 string path = Environment.GetEnvironmentVariable("PATH");
                 Directory.CreateDirectory(doc);
-                File.WriteAllText(Path.Combine(doc, "utd-2100_users_manual_v1.pdf"), "manual");
+                string manual = module_legato.UserManualFileName.Replace("*", "_v1");
+                File.WriteAllText(Path.Combine(doc, manual), "manual");
                 try
                 {
                     Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
@@ -588,7 +589,7 @@ namespace Tests
                         Assert.Empty(dialogs.Seen);
                     }
                     Assert.True(DeviceList.Pump(() => File.Exists(opened), 10));
-                    Assert.EndsWith("utd-2100_users_manual_v1.pdf", File.ReadAllText(opened).Trim());
+                    Assert.Equal(Path.Combine(doc, manual), File.ReadAllText(opened).Trim());
                 }
                 finally
                 {
