@@ -6,10 +6,11 @@ dotnet build Modules.slnx -nologo -v q || exit 1
 runner="$(dotnet nuget locals global-packages -l | sed "s/^global-packages: //")xunit.runner.console/2.9.3/tools/net472"
 out=tests/bin/Debug/net48
 export MONO_IOMAP=all
-# the runner runs from the build output, so that the program's start-up folder (its config file, doc) is there
+# the runner runs from the build output, so that the program's start-up folder (its config file, doc) is there;
+# -noappdomain: no test domain is unloaded at the end, which Mono can time out on, losing the results
 cp -n "$runner"/* "$out"/
 rm -f "$out/results.xml"
-xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.dll" -noshadow -xml "$out/results.xml" "$@"
+xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.dll" -noshadow -noappdomain -xml "$out/results.xml" "$@"
 status=$?
 if [ -f "$out/results.xml" ]; then
   total=$(grep -o 'total="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')

@@ -602,7 +602,7 @@ namespace Tests
                 using (Dialogs dialogs = new Dialogs((d, m) => { about = string.Join("|", Dialogs.All(d).OfType<Label>().Select(l => l.Text)); Dialogs.Press(d, "OK"); }))
                     program.Press("toolBarButtonAbout");
                 CommonSettings settings = CommonSettings.Instance;
-                Assert.Equal("Ixtabex Control Center\nVersion 1.0.0|" + settings.IxtaBexEMailAddr + "|" + settings.IxtaBexWebAddr, about);
+                Assert.Equal(System.Windows.Forms.Application.ProductName + "\nVersion " + System.Windows.Forms.Application.ProductVersion + "|" + settings.IxtaBexEMailAddr + "|" + settings.IxtaBexWebAddr, about);
             }
         }
 

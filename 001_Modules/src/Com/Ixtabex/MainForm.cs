@@ -35,11 +35,11 @@ namespace Com.Ixtabex
         private static bool QueryPerformanceFrequency(out long lpFrequency) { lpFrequency = Stopwatch.Frequency; return true; }
 
         /// <summary>Opens a document in its viewer: the shell's file association, or xdg-open on Linux,
-        /// where Mono's shell runs only programs.</summary>
+        /// where Mono's shell runs only programs; the viewer gets the program's \ paths with /.</summary>
         private static void OpenDocument(string document)
         {
             if (Environment.OSVersion.Platform == PlatformID.Unix)
-                Process.Start(new ProcessStartInfo("xdg-open", "\"" + document + "\"") { UseShellExecute = false });
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + document.Replace('\\', '/') + "\"") { UseShellExecute = false });
             else
                 Process.Start(document);
         }
