@@ -590,6 +590,22 @@ namespace Tests
                     }
                     Assert.True(DeviceList.Pump(() => File.Exists(opened), 10));
                     Assert.Equal(Path.Combine(doc, manual), File.ReadAllText(opened).Trim());
+                    File.Delete(opened);
+
+                    // About: name, version and the two addresses; its web link goes to the same viewer
+                    string about = null;
+                    using (Dialogs dialogs = new Dialogs((d, m) =>
+                    {
+                        about = string.Join("|", Dialogs.All(d).OfType<Label>().Select(l => l.Text));
+                        LinkLabel web = Field<LinkLabel>(d, "webLink");
+                        Call(web, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(web.Links[0]));
+                        Dialogs.Press(d, "OK");
+                    }))
+                        program.Press("toolBarButtonAbout");
+                    CommonSettings settings = CommonSettings.Instance;
+                    Assert.Equal(System.Windows.Forms.Application.ProductName + "\nVersion " + System.Windows.Forms.Application.ProductVersion + "|" + settings.IxtaBexEMailAddr + "|" + settings.IxtaBexWebAddr, about);
+                    Assert.True(DeviceList.Pump(() => File.Exists(opened), 10));
+                    Assert.Equal("http://" + settings.IxtaBexWebAddr, File.ReadAllText(opened).Trim());
                 }
                 finally
                 {
@@ -597,12 +613,6 @@ namespace Tests
                     Directory.Delete(doc, true);
                     Directory.Delete(bin, true);
                 }
-
-                string about = null;
-                using (Dialogs dialogs = new Dialogs((d, m) => { about = string.Join("|", Dialogs.All(d).OfType<Label>().Select(l => l.Text)); Dialogs.Press(d, "OK"); }))
-                    program.Press("toolBarButtonAbout");
-                CommonSettings settings = CommonSettings.Instance;
-                Assert.Equal(System.Windows.Forms.Application.ProductName + "\nVersion " + System.Windows.Forms.Application.ProductVersion + "|" + settings.IxtaBexEMailAddr + "|" + settings.IxtaBexWebAddr, about);
             }
         }
 

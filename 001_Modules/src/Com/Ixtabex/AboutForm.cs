@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -66,7 +65,7 @@ namespace Com.Ixtabex
             string target = (string)((Control)sender).Tag;
             try
             {
-                Process.Start(target);
+                MainForm.OpenDocument(target);
             }
             catch (Exception ex)
             {

@@ -34,9 +34,9 @@ namespace Com.Ixtabex
 
         private static bool QueryPerformanceFrequency(out long lpFrequency) { lpFrequency = Stopwatch.Frequency; return true; }
 
-        /// <summary>Opens a document in its viewer: the shell's file association, or xdg-open on Linux,
+        /// <summary>Opens a document or link in its viewer: the shell's file association, or xdg-open on Linux,
         /// where Mono's shell runs only programs; the viewer gets the program's \ paths with /.</summary>
-        private static void OpenDocument(string document)
+        internal static void OpenDocument(string document)
         {
             if (Environment.OSVersion.Platform == PlatformID.Unix)
                 Process.Start(new ProcessStartInfo("xdg-open", "\"" + document.Replace('\\', '/') + "\"") { UseShellExecute = false });
