@@ -63,8 +63,9 @@ namespace Com.Ixtabex
             {
                 if (pos == clockList.Items.Count)
                     clockList.Items.Add(new ListViewItem(rows[pos]));
-                for (int col = 0; col < rows[pos].Length; col++)
-                    clockList.Items[pos].SubItems[col].Text = rows[pos][col];
+                else
+                    for (int col = 0; col < rows[pos].Length; col++)
+                        clockList.Items[pos].SubItems[col].Text = rows[pos][col];
             }
         }
 
