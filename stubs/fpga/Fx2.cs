@@ -104,16 +104,16 @@ namespace fiberbyte_com.fx2
         {
             FpgaImage = (byte[])image.Clone();
             Array.Clear(registers, 0, registers.Length);
-            Log(LogLoads, "LoadFpga {0} bytes", image.Length, 0);
+            Log(LogLoads, "LoadFpga {0} bytes", image.Length);
         }
 
         public void EnableFileLog(int enable) { logging = enable != 0; }
         public void SetLogMask(int mask) { logMask = mask; }
 
-        private void Log(int kind, string format, int a, int b)
+        private void Log(int kind, string format, params object[] args)
         {
             if (logging && (logMask & kind) != 0)
-                File.AppendAllText(CommandLogPath, string.Format(CultureInfo.InvariantCulture, format, a, b) + Environment.NewLine);
+                File.AppendAllText(CommandLogPath, string.Format(CultureInfo.InvariantCulture, format, args) + Environment.NewLine);
         }
     }
 

@@ -148,9 +148,13 @@ namespace hsi
         internal static ushort Reading(DaqConfig c, int channel, long record, int slot)
         {
             DaqChannelConfig cc = c.Channel(channel);
-            double volts = Signal(channel, cc.TimeSlots[slot].Input, SlotTime(c, record, slot));
-            double raw = (volts - Offset(cc.GainSetting)) / Multiplier(cc.GainSetting);
-            return (ushort)Math.Max(0, Math.Min(65535, Math.Round(raw)));
+            return Raw(Signal(channel, cc.TimeSlots[slot].Input, SlotTime(c, record, slot)), cc.GainSetting);
+        }
+
+        /// <summary>The raw 16-bit reading of volts at a gain setting, clipped to the range.</summary>
+        internal static ushort Raw(double volts, int gainSetting)
+        {
+            return (ushort)Math.Max(0, Math.Min(65535, Math.Round((volts - Offset(gainSetting)) / Multiplier(gainSetting))));
         }
 
         /// <summary>Time of a slot: records are SamplePeriod apart, slots a quarter of it.</summary>

@@ -14,10 +14,9 @@ namespace ixtabex_com.sync
     {
         public const int ProductId = 0xFB13;
         public const int Channels = 4, Inputs = 4, Slots = 4;
-        public const double VoltageMax = 10.0;
+        public const double VoltageMax = hsi.SimDaq.VoltageMax;
 
         private readonly SimDaqChannel[] channels = new SimDaqChannel[Channels];
-        private uint samplePeriod = 100000;
         private uint runPeriod;                            // the sample period of the run
         private DaqAnalogChannelTimeSlot[][] runSlots;    // the time slots of the run, per channel
         private long sent;                                 // samples already made
@@ -26,14 +25,15 @@ namespace ixtabex_com.sync
         {
             for (int c = 0; c < Channels; c++)
                 channels[c] = new SimDaqChannel();
+            SamplePeriod = 100000;
         }
 
         public IDaqAnalogChannel[] AnalogChannelList { get { return channels; } }
-        public uint SamplePeriod { get { return samplePeriod; } set { samplePeriod = value; } }
+        public uint SamplePeriod { get; set; }
 
         protected override void Started()
         {
-            runPeriod = samplePeriod;
+            runPeriod = SamplePeriod;
             runSlots = new DaqAnalogChannelTimeSlot[Channels][];
             for (int c = 0; c < Channels; c++)
             {
@@ -65,15 +65,14 @@ namespace ixtabex_com.sync
             double volts = hsi.SimDaq.Signal(channel, slot.Input, seconds);
             if (slot.Mode == DaqAnalogChannelTimeSlotMode.TS1)
                 volts -= hsi.SimDaq.Signal(channel, slot.Input + 2, seconds);
-            double range = VoltageMax / SimDaqChannel.Gains[slot.Gain].Value;
-            return (ushort)Math.Max(0, Math.Min(65535, Math.Round((volts + range) / (2 * range) * 65536)));
+            return hsi.SimDaq.Raw(volts, slot.Gain);
         }
     }
 
     /// <summary>One simulated analog channel of the GII.</summary>
     public class SimDaqChannel : IDaqAnalogChannel
     {
-        internal static readonly DaqGain[] Gains = { new DaqGain(1), new DaqGain(2), new DaqGain(4), new DaqGain(8) };
+        internal static readonly DaqGain[] Gains = Array.ConvertAll(hsi.SimDaq.GainValues, g => new DaqGain((uint)g));
         private readonly DaqAnalogChannelTimeSlot[] slots = new DaqAnalogChannelTimeSlot[SimDaqGII.Slots];
 
         internal SimDaqChannel()

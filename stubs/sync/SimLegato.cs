@@ -131,11 +131,7 @@ namespace ixtabex_com.sync
         /// <summary>This channel's Tx delay, rx's Rx delay and this channel's cable.</summary>
         public double MeasureTxRxDelay(ILegatoChannel rx, IProgress owner)
         {
-            for (int step = 1; step <= 4; step++)
-            {
-                if (owner != null)
-                    owner.SetProgress(step / 4.0);
-            }
+            SimSyncModule.ReportProgress(owner);
             return Info.TxDelay + rx.Info.RxDelay + cableDelay;
         }
     }

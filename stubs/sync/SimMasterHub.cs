@@ -47,7 +47,10 @@ namespace ixtabex_com.sync
                 throw new COMException("Master Hub '" + serial + "' does not answer.", unchecked((int)0x80004005));
         }
 
-        public ulong GetCurrentTime()
+        public ulong GetCurrentTime() { return TenNsTicks(clock); }
+
+        /// <summary>A stopwatch's time in 10 ns ticks.</summary>
+        internal static ulong TenNsTicks(Stopwatch clock)
         {
             long ticks = clock.ElapsedTicks, freq = Stopwatch.Frequency;
             return (ulong)(ticks / freq * 100000000L + ticks % freq * 100000000L / freq);

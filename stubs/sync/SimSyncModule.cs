@@ -29,18 +29,22 @@ namespace ixtabex_com.sync
         {
             if (hub != null)
                 return hub.GetCurrentTime();
-            long ticks = clock.ElapsedTicks, freq = Stopwatch.Frequency;
-            return (ulong)(ticks / freq * 100000000L + ticks % freq * 100000000L / freq);
+            return SimMasterHub.TenNsTicks(clock);
         }
 
         public void Sync(IMasterHub masterHub, IProgress owner)
         {
-            for (int step = 1; step <= 4; step++)
-            {
-                if (owner != null)
-                    owner.SetProgress(step / 4.0);
-            }
+            ReportProgress(owner);
             hub = masterHub;
+        }
+
+        /// <summary>Reports a measurement's progress to its owner, if any, in four steps.</summary>
+        internal static void ReportProgress(IProgress owner)
+        {
+            if (owner == null)
+                return;
+            for (int step = 1; step <= 4; step++)
+                owner.SetProgress(step / 4.0);
         }
 
         /// <summary>Synced to a Master Hub that still answers.</summary>

@@ -87,10 +87,10 @@ namespace fiberbyte_com.usb
         {
             switch (pid)
             {
-                case 0xFB11: return "Master Hub";
-                case 0xFB12: return "Legato";
-                case 0xFB13: return "DAQ-2500X GII";
-                case 0xF201: return "DAQ-2500X";
+                case ixtabex_com.sync.SimMasterHub.ProductId: return "Master Hub";
+                case ixtabex_com.sync.SimLegato.ProductId: return "Legato";
+                case ixtabex_com.sync.SimDaqGII.ProductId: return "DAQ-2500X GII";
+                case hsi.EngineInstanceClass.ProductId: return "DAQ-2500X";
                 case 0xDB10: return "Board36";
                 default: return "USB device";
             }

@@ -3,7 +3,6 @@
 // devices whose class is 0x0c03xx, each named by its vendor and device id as "PCI\VEN_xxxx&DEV_xxxx".
 // SIM_SYSFS points it at another sysfs root (default /sys).
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -13,8 +12,7 @@ namespace WMI_Library
 {
     public class formWMI : Form
     {
-        private readonly List<string[]> controllers = new List<string[]>();   // { name, PCI address }
-        private readonly ListView controllerList;
+        private readonly ListView controllerList;     // a row a controller: name, PCI address
 
         public formWMI()
         {
@@ -41,7 +39,6 @@ namespace WMI_Library
         /// <summary>Reads the controllers again; "" or the error text.</summary>
         public string RebuildAll()
         {
-            controllers.Clear();
             controllerList.Items.Clear();
             try
             {
@@ -52,7 +49,6 @@ namespace WMI_Library
                     if (!Id(dev, "class").StartsWith("0c03"))
                         continue;
                     string[] row = { "PCI\\VEN_" + Id(dev, "vendor").ToUpperInvariant() + "&DEV_" + Id(dev, "device").ToUpperInvariant(), Path.GetFileName(dev) };
-                    controllers.Add(row);
                     controllerList.Items.Add(new ListViewItem(row));
                 }
             }
@@ -72,8 +68,8 @@ namespace WMI_Library
 
         public bool HasHostController(string name)
         {
-            foreach (string[] row in controllers)
-                if (string.Equals(row[0], name.Trim(), StringComparison.OrdinalIgnoreCase))
+            foreach (ListViewItem row in controllerList.Items)
+                if (string.Equals(row.Text, name.Trim(), StringComparison.OrdinalIgnoreCase))
                     return true;
             return false;
         }
@@ -82,11 +78,11 @@ namespace WMI_Library
         public void ExportToXML(XmlDocument xDoc, XmlElement xElement)
         {
             XmlElement list = (XmlElement)xElement.AppendChild(xDoc.CreateElement("WMI")).AppendChild(xDoc.CreateElement("HostControllers"));
-            foreach (string[] row in controllers)
+            foreach (ListViewItem row in controllerList.Items)
             {
                 XmlElement controller = (XmlElement)list.AppendChild(xDoc.CreateElement("HostController"));
-                controller.AppendChild(xDoc.CreateElement("Name")).InnerText = row[0];
-                controller.AppendChild(xDoc.CreateElement("Address")).InnerText = row[1];
+                controller.AppendChild(xDoc.CreateElement("Name")).InnerText = row.Text;
+                controller.AppendChild(xDoc.CreateElement("Address")).InnerText = row.SubItems[1].Text;
             }
         }
     }
