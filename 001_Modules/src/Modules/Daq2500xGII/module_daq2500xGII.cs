@@ -32,7 +32,6 @@ namespace Modules.Daq2500xGII
         IDaq daq;
         daq_ADchan[] channels;
         bool running;
-        bool powerFailed = false;
         bool hardwareSyncLock;                  // true if the module's clock follows a Master Hub
         string displayedSignals = "";           // the signals daq_graph shows, as a key
 
@@ -42,10 +41,9 @@ namespace Modules.Daq2500xGII
         // The run's settings, taken at its start: the acquisition thread reads only these.
         uint runPeriodNs;
         DecodeDataStruct runSignals;
-        byte[,] runInputs;                      // [channel, time slot]
+        int[,] runSlotSignals;                  // [channel, time slot], the index in runSignals, -1 for none
         double[,] runRanges;                    // [channel, time slot], volts
 
-        string fullLogFileName = "";
         FileStream logStream = null;
 
         int expectedDataVer1 = -1;
@@ -213,9 +211,7 @@ namespace Modules.Daq2500xGII
 
         public void RefreshStatusIndicators()
         {
-            powerFailed = !daq.IsPowerOn;
-
-            if (powerFailed || !Synced)
+            if (!daq.IsPowerOn || !Synced)
             {
                 if (usbDev.BackColour() != Color.Red) usbDev.SetBackColour(Color.Red);
             }
@@ -446,13 +442,13 @@ namespace Modules.Daq2500xGII
         {
             runPeriodNs = daq.SamplePeriod;
             runSignals = Signals();
-            runInputs = new byte[channels.Length, daq.AnalogChannelList[0].TimeSlotList.Length];
+            runSlotSignals = new int[channels.Length, daq.AnalogChannelList[0].TimeSlotList.Length];
             runRanges = new double[channels.Length, daq.AnalogChannelList[0].TimeSlotList.Length];
             for (int c = 0; c < channels.Length; c++)
             {
-                for (int s = 0; s < runInputs.GetLength(1); s++)
+                for (int s = 0; s < runSlotSignals.GetLength(1); s++)
                 {
-                    runInputs[c, s] = daq.AnalogChannelList[c].TimeSlotList[s].Input;
+                    runSlotSignals[c, s] = runSignals.IndexOf(c, daq.AnalogChannelList[c].TimeSlotList[s].Input);
                     runRanges[c, s] = SlotRange(c, daq.AnalogChannelList[c].TimeSlotList[s]);
                 }
             }
@@ -559,17 +555,17 @@ namespace Modules.Daq2500xGII
             List<SampleStruct_1_1>[] samples = new List<SampleStruct_1_1>[runSignals.signals.Count];
             for (int i = 0; i < samples.Length; i++) samples[i] = new List<SampleStruct_1_1>(records);
 
-            int slots = runInputs.GetLength(1);
+            int slots = runSlotSignals.GetLength(1);
             for (int r = 0; r < records; r++)
             {
                 int w = r * RecordWords;
                 uint k = (uint)(dataWords[w] | (dataWords[w + 1] << 16));
                 SampleStruct_1_1 sample;
                 sample.nsTime = startRefNs + (ulong)k * runPeriodNs;
-                for (int c = 0; c < runInputs.GetLength(0); c++)
+                int slot = (int)(k % slots);
+                for (int c = 0; c < runSlotSignals.GetLength(0); c++)
                 {
-                    int slot = (int)(k % slots);
-                    int sig = runSignals.IndexOf(c, runInputs[c, slot]);
+                    int sig = runSlotSignals[c, slot];
                     if (sig < 0) continue;
                     sample.voltage = dataWords[w + 2 + c] * 2 * runRanges[c, slot] / 65536.0 - runRanges[c, slot];
                     samples[sig].Add(sample);
@@ -689,7 +685,7 @@ namespace Modules.Daq2500xGII
                 CommonSettings cs = CommonSettings.Instance;
                 String theDefaultExt = cs.BinaryFileFilter;
 
-                fullLogFileName = Path.ChangeExtension(logFileNameEdit.Text,
+                string fullLogFileName = Path.ChangeExtension(logFileNameEdit.Text,
                     theDefaultExt.Substring(theDefaultExt.Length - 4));
                 fullLogFileName = cs.CheckAppendDataDir(fullLogFileName);
 
