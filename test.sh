@@ -6,12 +6,20 @@ dotnet build Modules.slnx -nologo -v q || exit 1
 runner="$(dotnet nuget locals global-packages -l | sed "s/^global-packages: //")xunit.runner.console/2.9.3/tools/net472"
 out=tests/bin/Debug/net48
 export MONO_IOMAP=all
+# a crash prints its message and managed stack, not a debugger's dump of every thread
+export MONO_DEBUG=no-gdb-backtrace
 # the runner runs from the build output, so that the program's start-up folder (its config file, doc) is there;
 # -noappdomain: no test domain is unloaded at the end, which Mono can time out on, losing the results
 cp -n "$runner"/* "$out"/
-rm -f "$out/results.xml"
-xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.dll" -noshadow -noappdomain -xml "$out/results.xml" "$@"
-status=$?
+# A run that ends without results (Mono's runtime crashed, or the run hung past 15 minutes) is run once more;
+# a test that fails is never run again.
+for attempt in 1 2; do
+  rm -f "$out/results.xml"
+  timeout 900 xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.dll" -noshadow -noappdomain -xml "$out/results.xml" "$@"
+  status=$?
+  [ -f "$out/results.xml" ] && break
+  echo "Run $attempt ended without results (exit code $status)."
+done
 if [ -f "$out/results.xml" ]; then
   total=$(grep -o 'total="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
   failed=$(grep -o 'failed="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')

@@ -206,10 +206,12 @@ namespace Tests
         public void RemoteSyncStartStartsAndStopsTheListeningProgramsModules()
         {
             // the listening program runs on a message loop of its own, as a second program does; it
-            // starts first, so its hub's clock is ahead and the offset that the rough sync gives is negative
+            // starts first, so its hub's clock is ahead and the offset that the rough sync gives is negative.
+            // Its loop waits until the first program is built: Mono's X11 driver can hang when one thread
+            // expands a tree (which waits for an X event) while another thread's loop reads the events.
             ControlProgram slave = null;
             RemoteSyncStart listener = null;
-            ManualResetEvent listening = new ManualResetEvent(false);
+            ManualResetEvent listening = new ManualResetEvent(false), masterBuilt = new ManualResetEvent(false);
             Thread slaveThread = new Thread(() =>
             {
                 slave = new ControlProgram("-ShowIxtabexOptions");
@@ -219,6 +221,7 @@ namespace Tests
                 Field<RadioButton>(listener, "slaveRadioBut").Checked = true;
                 Field<Button>(listener, "syncListenBut").PerformClick();
                 listening.Set();
+                masterBuilt.WaitOne(60000);
                 Application.Run(slave.Form);
                 slave.Dispose();
             });
@@ -229,6 +232,7 @@ namespace Tests
 
             using (ControlProgram master = new ControlProgram("-ShowIxtabexOptions"))
             {
+                masterBuilt.Set();
                 master.CheckForSync();
                 Field<Button>(master.Form, "demoRemoteStartBut").PerformClick();
                 RemoteSyncStart remote = Field<RemoteSyncStart>(master.Form, "syncStartWin");

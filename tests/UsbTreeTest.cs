@@ -49,6 +49,8 @@ namespace Tests
                     {
                         if (!p.HasExited)
                             p.Kill();
+                        // the output reader ends before the process's pipes are closed by Dispose
+                        p.WaitForExit();
                     }
                 }
             }

@@ -166,6 +166,8 @@ namespace Tests
                 using (new Dialogs((d, m) => OpenFile(d, bmp, "Save")))
                     Field<ToolStripButton>(graph, "toolStripButGraphSave").PerformClick();
                 Assert.Equal("BM", new string(File.ReadAllBytes(bmp).Take(2).Select(b => (char)b).ToArray()));
+                // no picture is left where later file dialogs open: Mono's dialog can hang closing while it makes a thumbnail
+                File.Delete(bmp);
                 using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
                 {
                     Field<ToolStripButton>(graph, "toolStripButGraphClip").PerformClick();
