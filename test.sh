@@ -15,7 +15,7 @@ cp -n "$runner"/* "$out"/
 # a test that fails is never run again.
 for attempt in 1 2; do
   rm -f "$out/results.xml"
-  timeout 900 xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.dll" -noshadow -noappdomain -xml "$out/results.xml" "$@"
+  timeout 900 xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.exe" -noshadow -noappdomain -xml "$out/results.xml" "$@"
   status=$?
   [ -f "$out/results.xml" ] && break
   echo "Run $attempt ended without results (exit code $status)."

@@ -130,7 +130,42 @@ namespace Tests
             if (!Form.IsDisposed)
                 Form.Close();
             Form.Dispose();
+            // the windows that the program opened end with it, as at its exit: Mono leaves owned windows open,
+            // and one left to the finalizer at the runner's exit throws there (a ToolStripTextBox's font is gone)
+            foreach (Form window in Application.OpenForms.Cast<Form>().ToList())
+                window.Dispose();
             Devices.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Test helper: Tests.exe run by itself is the listening program of the remote sync start test, a
+    /// second program in a process of its own, as on a second PC (Mono's drawing breaks when two threads
+    /// draw windows at once). It checks its Legato and GII for a sync run, listens, prints "listening",
+    /// and answers each "state" line with its rough-sync offset and the two modules' states; "quit" ends it.
+    /// </summary>
+    internal static class ListeningProgram
+    {
+        [STAThread]
+        private static void Main()
+        {
+            using (ControlProgram slave = new ControlProgram("-ShowIxtabexOptions"))
+            {
+                slave.CheckForSync();
+                Field<Button>(slave.Form, "demoRemoteStartBut").PerformClick();
+                RemoteSyncStart listener = Field<RemoteSyncStart>(slave.Form, "syncStartWin");
+                Field<RadioButton>(listener, "slaveRadioBut").Checked = true;
+                Field<Button>(listener, "syncListenBut").PerformClick();
+                new Thread(() =>
+                {
+                    while (Console.ReadLine() == "state")
+                        slave.Form.BeginInvoke((Action)(() => Console.WriteLine(Field<TextBox>(listener, "offsetTotalText").Text + " "
+                            + slave.Module<module_base>("LG0091").ModuleState + " " + slave.Module<module_base>("DQ0091").ModuleState)));
+                    slave.Form.BeginInvoke((Action)slave.Form.Close);
+                }) { IsBackground = true }.Start();
+                Console.WriteLine("listening");
+                Application.Run(slave.Form);
+            }
         }
     }
 
@@ -205,62 +240,51 @@ namespace Tests
         [Fact]
         public void RemoteSyncStartStartsAndStopsTheListeningProgramsModules()
         {
-            // the listening program runs on a message loop of its own, as a second program does; it
-            // starts first, so its hub's clock is ahead and the offset that the rough sync gives is negative.
-            // Its loop waits until the first program is built: Mono's X11 driver can hang when one thread
-            // expands a tree (which waits for an X event) while another thread's loop reads the events.
-            ControlProgram slave = null;
-            RemoteSyncStart listener = null;
-            ManualResetEvent listening = new ManualResetEvent(false), masterBuilt = new ManualResetEvent(false);
-            Thread slaveThread = new Thread(() =>
+            // the listening program is a second program, in a process of its own (ListeningProgram); it
+            // starts first, so its hub's clock is ahead and the offset that the rough sync gives is negative
+            using (DeviceList list = new DeviceList(ControlProgram.Bus))
             {
-                slave = new ControlProgram("-ShowIxtabexOptions");
-                slave.CheckForSync();
-                Field<Button>(slave.Form, "demoRemoteStartBut").PerformClick();
-                listener = Field<RemoteSyncStart>(slave.Form, "syncStartWin");
-                Field<RadioButton>(listener, "slaveRadioBut").Checked = true;
-                Field<Button>(listener, "syncListenBut").PerformClick();
-                listening.Set();
-                masterBuilt.WaitOne(60000);
-                Application.Run(slave.Form);
-                slave.Dispose();
-            });
-            slaveThread.SetApartmentState(ApartmentState.STA);
-            slaveThread.Start();
-            Assert.True(listening.WaitOne(60000));
-            Func<Func<object>, object> onSlave = f => slave.Form.Invoke(f);
-
-            using (ControlProgram master = new ControlProgram("-ShowIxtabexOptions"))
-            {
-                masterBuilt.Set();
-                master.CheckForSync();
-                Field<Button>(master.Form, "demoRemoteStartBut").PerformClick();
-                RemoteSyncStart remote = Field<RemoteSyncStart>(master.Form, "syncStartWin");
-                using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
+                ProcessStartInfo psi = list.Program(DeviceList.BuildFile("Tests.exe"), "");
+                psi.RedirectStandardInput = true;
+                using (Process slave = Process.Start(psi))
                 {
-                    Field<TextBox>(remote, "slavesList").Text = "localhost";
-                    Field<Button>(remote, "syncConnectBut").PerformClick();
-                    Field<Button>(remote, "syncSendTime").PerformClick();
-                    Assert.True(long.Parse((string)onSlave(() => Field<TextBox>(listener, "offsetTotalText").Text)) < 0);
-                    Field<Button>(remote, "syncStartBut").PerformClick();
-                    Assert.Empty(dialogs.Seen);
-                    Assert.Equal(module_base.ModState.modStateRunning, onSlave(() => slave.Module<module_base>("LG0091").ModuleState));
-                    Assert.Equal(module_base.ModState.modStateRunning, onSlave(() => slave.Module<module_base>("DQ0091").ModuleState));
-                    Assert.Equal(module_base.ModState.modStateRunning, master.Module<module_base>("DQ0091").ModuleState);
+                    Assert.Equal("listening", slave.StandardOutput.ReadLine());
+                    Func<string[]> slaveState = () =>
+                    {
+                        slave.StandardInput.WriteLine("state");
+                        return slave.StandardOutput.ReadLine().Split(' ');
+                    };
+                    using (ControlProgram master = new ControlProgram("-ShowIxtabexOptions"))
+                    {
+                        master.CheckForSync();
+                        Field<Button>(master.Form, "demoRemoteStartBut").PerformClick();
+                        RemoteSyncStart remote = Field<RemoteSyncStart>(master.Form, "syncStartWin");
+                        using (Dialogs dialogs = new Dialogs((d, m) => Dialogs.Press(d, "OK")))
+                        {
+                            Field<TextBox>(remote, "slavesList").Text = "localhost";
+                            Field<Button>(remote, "syncConnectBut").PerformClick();
+                            Field<Button>(remote, "syncSendTime").PerformClick();
+                            Assert.True(long.Parse(slaveState()[0]) < 0);
+                            Field<Button>(remote, "syncStartBut").PerformClick();
+                            Assert.Empty(dialogs.Seen);
+                            string running = module_base.ModState.modStateRunning.ToString();
+                            Assert.Equal(new[] { running, running }, slaveState().Skip(1));
+                            Assert.Equal(module_base.ModState.modStateRunning, master.Module<module_base>("DQ0091").ModuleState);
 
-                    Field<Button>(remote, "syncStopBut").PerformClick();
-                    Assert.Empty(dialogs.Seen);
-                    Assert.NotEqual(module_base.ModState.modStateRunning, onSlave(() => slave.Module<module_base>("LG0091").ModuleState));
-                    Assert.NotEqual(module_base.ModState.modStateRunning, onSlave(() => slave.Module<module_base>("DQ0091").ModuleState));
+                            Field<Button>(remote, "syncStopBut").PerformClick();
+                            Assert.Empty(dialogs.Seen);
+                            Assert.DoesNotContain(running, slaveState().Skip(1));
+                        }
+                        Field<Button>(remote, "closeBut").PerformClick();
+                        Assert.True(remote.IsDisposed);
+                        // a closed window is made again
+                        Field<Button>(master.Form, "demoRemoteStartBut").PerformClick();
+                        Assert.False(Field<RemoteSyncStart>(master.Form, "syncStartWin").IsDisposed);
+                    }
+                    slave.StandardInput.WriteLine("quit");
+                    Assert.True(slave.WaitForExit(20000));
                 }
-                Field<Button>(remote, "closeBut").PerformClick();
-                Assert.True(remote.IsDisposed);
-                // a closed window is made again
-                Field<Button>(master.Form, "demoRemoteStartBut").PerformClick();
-                Assert.False(Field<RemoteSyncStart>(master.Form, "syncStartWin").IsDisposed);
             }
-            onSlave(() => { slave.Form.Close(); return null; });
-            Assert.True(slaveThread.Join(20000));
         }
     
         [Fact]
