@@ -278,6 +278,37 @@ namespace Tests
         }
 
         [Fact]
+        public void ARenameReachesTheHeaderAndTheProjectAndALoadedNameTheTree()
+        {
+            string proj = Path.Combine(Path.GetTempPath(), "proj" + Guid.NewGuid().ToString("N") + ".fpr");
+            using (ControlProgram program = new ControlProgram())
+            {
+                module_daq2500x_obsolete daq = program.Module<module_daq2500x_obsolete>("DX0091");
+                Label header = Field<Label>(Inner(daq), "label");
+                TreeNode node = program.Node("DX0091");
+                node.TreeView.SelectedNode = node;
+                Field<ToolStripMenuItem>(program.Tree, "usbTreeMenu_Rename").PerformClick();
+                Dialogs.All(node.TreeView).OfType<TextBox>().Single().Text = "HSI-West";
+                node.EndEdit(false);
+                program.Tick();
+                Assert.Equal("HSI-West (DX0091)", header.Text);
+                using (ControlProgram.FileAnswer(proj, "Save"))
+                    program.Menu("mainMenuFileSaveProj").PerformClick();
+                XmlDocument saved = new XmlDocument();
+                saved.Load(proj);
+                Assert.Equal("HSI-West", saved.SelectSingleNode("/MainSettings/Modules/Module[SerialNum='DX0091']/UserName").InnerText);
+
+                daq.UserName = "";
+                program.Tick();
+                Assert.Equal("DX0091", header.Text);
+                using (ControlProgram.FileAnswer(proj, "Open"))
+                    program.Menu("mainMenuFileLoadSet").PerformClick();
+                Assert.Equal("HSI-West", node.Text);
+            }
+            File.Delete(proj);
+        }
+
+        [Fact]
         public void UnknownSerialThrowsTheEnginesError()
         {
             using (new DeviceList("MH0092 FB11 - 1", "DB0092 DB10 MH0092 2"))

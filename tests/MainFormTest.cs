@@ -579,6 +579,9 @@ namespace Tests
                 Assert.Equal(8, messages.ImageIndex);
                 program.Press("toolBarButtonMessages");
                 Assert.True(Field<MessageForm>(program.Form, "messagesForm").Visible);
+                // the program's exit ends its graph and function windows
+                program.Form.Close();
+                Assert.True(graph.IsDisposed && Field<MainFunctionForm>(program.Form, "mainFunctionForm").IsDisposed);
             }
         }
 
@@ -662,7 +665,7 @@ namespace Tests
                 wmi.Close();
 
                 // the crash test throws from its click into the message loop, whose unhandled-exception
-                // handler shows it (a dialog on Windows, printed under Mono), and the program goes on
+                // handler shows it in a dialog on Windows, and the program goes on (Mono prints it and ends)
                 Assert.Throws<DivideByZeroException>(() => program.Menu("menuItem7").PerformClick());
                 program.Tick();
                 Assert.False(program.Form.IsDisposed);

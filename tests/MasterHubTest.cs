@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -67,6 +68,11 @@ namespace Tests
                 DateTime utc = DateTime.Parse(Find<TextBox>(hub, "UTCTimeText").Text);
                 Assert.InRange((DateTime.UtcNow - utc).TotalSeconds, -3, 3);
                 Assert.NotEqual("", Find<TextBox>(hub, "gpsStatusText").Text);
+                // the Geographic Location tab writes its map page, centred on the position, to the temp folder
+                string map = Path.Combine(Path.GetTempPath(), "temp.html");
+                File.Delete(map);
+                Find<TabControl>(hub, "tabs").SelectedTab = Find<TabPage>(hub, "tabMap");
+                Assert.Contains("new GLatLng(51.500, -0.120)", File.ReadAllText(map));
             }
             using (new DeviceList("MH0063 FB11 - 1"))
             using (Form host = new Form())

@@ -318,7 +318,10 @@ namespace Com.Ixtabex
             {
                 aqcuisition_thread.Stop();
             }
- 
+
+            // The windows this form made end with it; Mono would leave them to the finalizer.
+            if (mainGraphForm != null) mainGraphForm.Dispose();
+            if (mainFunctionForm != null) mainFunctionForm.Dispose();
         }
 
 

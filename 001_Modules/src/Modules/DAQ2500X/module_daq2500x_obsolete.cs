@@ -41,6 +41,8 @@ namespace Modules.DAQ2500X
         public override void TimerTick(bool updateAll)
         {
             dispNode.Checked = usbDev.SyncChecked();
+            // the module's name (a rename in the tree) is the panel's; an empty name stays empty, as both fall back to the serial
+            if (daqPanel.UserName != UserName) daqPanel.UserName = userName;
             daqPanel.TimerTick(updateAll);
             if (usbDev.BackColour() != dispNode.BackColor) usbDev.SetBackColour(dispNode.BackColor);
         }
@@ -73,7 +75,13 @@ namespace Modules.DAQ2500X
 
         public override bool SaveToXML(XmlDocument xDoc, XmlElement xRootElement) { return daqPanel.SaveToXML(xDoc, xRootElement); }
 
-        public override bool LoadFromXML(XmlDocument xDoc, XmlElement xRootElement) { return daqPanel.LoadFromXML(xDoc, xRootElement); }
+        /// <summary>The panel's loaded name becomes the module's, so the tree shows it.</summary>
+        public override bool LoadFromXML(XmlDocument xDoc, XmlElement xRootElement)
+        {
+            bool retval = daqPanel.LoadFromXML(xDoc, xRootElement);
+            UserName = (daqPanel.UserName == serialString) ? "" : daqPanel.UserName;
+            return retval;
+        }
 
         /// <summary>Stops a running acquisition.</summary>
         public override void Close()

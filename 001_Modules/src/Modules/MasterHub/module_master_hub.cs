@@ -603,7 +603,8 @@ namespace Modules.MasterHub
             {
                 System.String latString = this.latitudeText.Text;
                 System.String longString = this.longitudeText.Text;
-                System.IO.StreamWriter theFile = new System.IO.StreamWriter("C:\\temp\\temp.html");
+                System.String mapFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "temp.html");
+                System.IO.StreamWriter theFile = new System.IO.StreamWriter(mapFile);
                 theFile.WriteLine("<!DOCTYPE html PUBLIC " + '"' + "-//W3C//DTD XHTML 1.0 Strict//EN" + '"');
                 theFile.WriteLine('"' + "http://www.w3.org/TR/xhtml1/DTD/xhtml1-strict.dtd" + '"' + ">");
                 theFile.WriteLine("<html xmlns=" + '"' + "http://www.w3.org/1999/xhtml" + '"' + ">");
@@ -648,7 +649,7 @@ namespace Modules.MasterHub
                 theFile.WriteLine("</html>");
                 // The file is closed before navigating, so the browser reads the complete page.
                 theFile.Close();
-                webBrowser2.Navigate("file:\\\\c:\\temp\\temp.html");
+                webBrowser2.Navigate(new System.Uri(mapFile));
                 mapDrawn = true;
             }
         }
