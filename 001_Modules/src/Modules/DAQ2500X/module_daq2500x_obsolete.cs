@@ -12,7 +12,8 @@ namespace Modules.DAQ2500X
     /// <summary>
     /// The DAQ-2500X on the hsi engine: hosts the panel of that generation (DaqModule.Module_Base)
     /// and joins it to the program. Module_Base keeps its state in a tree node of its own; this
-    /// module copies that node's colour to the device tree and the sync tick into the node.
+    /// module copies that node's colour to the device tree and the sync tick into the node, and
+    /// hands the module's name to the panel and a loaded name back.
     /// </summary>
     public class module_daq2500x_obsolete : module_base
     {
