@@ -286,10 +286,7 @@ namespace Tests
                 module_daq2500x_obsolete daq = program.Module<module_daq2500x_obsolete>("DX0091");
                 Label header = Field<Label>(Inner(daq), "label");
                 TreeNode node = program.Node("DX0091");
-                node.TreeView.SelectedNode = node;
-                Field<ToolStripMenuItem>(program.Tree, "usbTreeMenu_Rename").PerformClick();
-                Dialogs.All(node.TreeView).OfType<TextBox>().Single().Text = "HSI-West";
-                node.EndEdit(false);
+                program.Rename(node, "HSI-West");
                 program.Tick();
                 Assert.Equal("HSI-West (DX0091)", header.Text);
                 using (ControlProgram.FileAnswer(proj, "Save"))

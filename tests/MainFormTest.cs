@@ -122,6 +122,15 @@ namespace Tests
             public void Dispose() { undo(); }
         }
 
+        /// <summary>A user's rename of a device: the tree's Rename item, the new text, Enter.</summary>
+        public void Rename(TreeNode node, string name)
+        {
+            node.TreeView.SelectedNode = node;
+            Field<ToolStripMenuItem>(Tree, "usbTreeMenu_Rename").PerformClick();
+            Dialogs.All(node.TreeView).OfType<TextBox>().Single().Text = name;
+            node.EndEdit(false);
+        }
+
         /// <summary>One tick of the main timer.</summary>
         public void Tick() { Call(Form, "timer_Tick", Form, EventArgs.Empty); }
 
@@ -306,11 +315,7 @@ namespace Tests
                 Assert.Empty(modPanel.Controls.OfType<Splitter>());
                 Assert.Same(legato, first.Controls[0]);
 
-                TreeNode node = program.Node("DQ0091");
-                node.TreeView.SelectedNode = node;
-                Field<ToolStripMenuItem>(program.Tree, "usbTreeMenu_Rename").PerformClick();
-                Dialogs.All(node.TreeView).OfType<TextBox>().Single().Text = "Pump A";
-                node.EndEdit(false);
+                program.Rename(program.Node("DQ0091"), "Pump A");
                 Assert.Equal("Pump A", daq.UserName);
             }
         }
