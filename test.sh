@@ -12,13 +12,17 @@ export MONO_DEBUG=no-gdb-backtrace
 # -noappdomain: no test domain is unloaded at the end, which Mono can time out on, losing the results
 cp -n "$runner"/* "$out"/
 # A run that ends without results (Mono's runtime crashed, or the run hung past 15 minutes) is run once more;
-# a test that fails is never run again.
+# a test that fails is never run again. A hung run gets SIGQUIT first, on which Mono writes every thread's
+# stack to run.log; the script then names the test that did not finish and shows its thread's stack.
 for attempt in 1 2; do
   rm -f "$out/results.xml"
-  timeout 900 xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.exe" -noshadow -noappdomain -xml "$out/results.xml" "$@"
-  status=$?
+  timeout -s QUIT -k 30 900 xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.exe" -noshadow -noappdomain -verbose -xml "$out/results.xml" "$@" 2>&1 \
+    | tee "$out/run.log" | grep -v -e '\[STARTING\]$' -e '\[FINISHED\] Time:' -e '^"' -e '^  at '
+  status=${PIPESTATUS[0]}
   [ -f "$out/results.xml" ] && break
-  echo "Run $attempt ended without results (exit code $status)."
+  echo "Run $attempt ended without results (exit code $status) in:"
+  grep -o '[^ ]* \[STARTING\]$' "$out/run.log" | cut -d' ' -f1 | grep -vxF -f <(grep -o '[^ ]* \[FINISHED\]' "$out/run.log" | cut -d' ' -f1)
+  awk -v RS= '/^"/ && / Tests\./' "$out/run.log" | head -25
 done
 if [ -f "$out/results.xml" ]; then
   total=$(grep -o 'total="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
