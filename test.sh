@@ -16,12 +16,12 @@ cp -n "$runner"/* "$out"/
 # stack to run.log; the script then names the test that did not finish and shows its thread's stack.
 for attempt in 1 2; do
   rm -f "$out/results.xml"
-  timeout -s QUIT -k 30 900 xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.exe" -noshadow -noappdomain -verbose -xml "$out/results.xml" "$@" 2>&1 \
-    | tee "$out/run.log" | grep -v -e '\[STARTING\]$' -e '\[FINISHED\] Time:' -e '^"' -e '^  at '
-  status=${PIPESTATUS[0]}
+  timeout -s QUIT -k 30 900 xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.exe" -noshadow -noappdomain -verbose -xml "$out/results.xml" "$@" > "$out/run.log" 2>&1
+  status=$?
+  grep -av -e '\[STARTING\]$' -e '\[FINISHED\] Time:' -e '^"' -e '^  at ' "$out/run.log"
   [ -f "$out/results.xml" ] && break
   echo "Run $attempt ended without results (exit code $status) in:"
-  grep -o '[^ ]* \[STARTING\]$' "$out/run.log" | cut -d' ' -f1 | grep -vxF -f <(grep -o '[^ ]* \[FINISHED\]' "$out/run.log" | cut -d' ' -f1)
+  grep -ao '[^ ]* \[STARTING\]$' "$out/run.log" | cut -d' ' -f1 | grep -vxF -f <(grep -ao '[^ ]* \[FINISHED\]' "$out/run.log" | cut -d' ' -f1)
   awk -v RS= '/^"/ && / Tests\./' "$out/run.log" | head -25
 done
 if [ -f "$out/results.xml" ]; then
