@@ -11,28 +11,57 @@ export MONO_DEBUG=no-gdb-backtrace
 # the runner runs from the build output, so that the program's start-up folder (its config file, doc) is there;
 # -noappdomain: no test domain is unloaded at the end, which Mono can time out on, losing the results
 cp -n "$runner"/* "$out"/
-# A run that ends without results (Mono's runtime crashed, or the run hung past 15 minutes) is run once more;
-# a test that fails is never run again. A hung run gets SIGQUIT first, on which Mono writes every thread's
-# stack to run.log; the script then names the test that did not finish and shows its thread's stack.
-for attempt in 1 2; do
-  rm -f "$out/results.xml"
-  timeout -s QUIT -k 30 900 xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.exe" -noshadow -noappdomain -verbose -xml "$out/results.xml" "$@" > "$out/run.log" 2>&1
-  status=$?
-  grep -av -e '\[STARTING\]$' -e '\[FINISHED\] Time:' -e '^"' -e '^  at ' "$out/run.log"
-  [ -f "$out/results.xml" ] && break
-  echo "Run $attempt ended without results (exit code $status) in:"
-  grep -ao '[^ ]* \[STARTING\]$' "$out/run.log" | cut -d' ' -f1 | grep -vxF -f <(grep -ao '[^ ]* \[FINISHED\]' "$out/run.log" | cut -d' ' -f1)
-  awk -v RS= '/^"/ && / Tests\./' "$out/run.log" | head -25
+# The tests run with a temp folder and home of their own: the program's file dialogs show no picture that
+# something else left in /tmp (Mono's dialog can hang closing while it makes a thumbnail), and the user's own
+# settings and recent projects stay as they were. Where the system allows it they also run in a network of
+# their own, so that the remote sync start's fixed port (8000) is free whatever else runs on the machine.
+scratch=$(mktemp -d)
+trap 'rm -rf "$scratch"' EXIT
+export TMPDIR="$scratch" HOME="$scratch/home"
+mkdir "$HOME"
+netns=()
+unshare -n true 2>/dev/null && command -v ip >/dev/null && netns=(unshare -n sh -c 'ip link set lo up && exec "$@"' sh)
+# Each test class runs in a Mono of its own, so no window, thread or finalizer that one class leaves behind
+# reaches another. A class whose run ends without results (Mono's runtime crashed, or the run hung past
+# 15 minutes) is run once more; a test that fails is never run again. A hung run gets SIGQUIT first, on
+# which Mono writes every thread's stack to the class's log; the script then names the test that did not
+# finish and shows its thread's stack.
+# Arguments (such as -method Tests.GpsTest.TsipStuffedSplitAndCorruptPackets) choose the tests of one run instead.
+passed=0 failed=0 status=0
+classes=$(grep -ho '^    public class [A-Za-z0-9]*Test$' tests/*.cs | awk '{print $3}')
+[ $# -gt 0 ] && classes=Selected
+for class in $classes; do
+  log="$out/$class.log" xml="$out/$class.xml"
+  filter=(-class "Tests.$class")
+  [ $# -gt 0 ] && filter=("$@")
+  for attempt in 1 2; do
+    rm -f "$xml"
+    timeout -s QUIT -k 30 900 "${netns[@]}" xvfb-run -a mono --debug "$out/xunit.console.exe" "$out/Tests.exe" -nologo -noshadow -noappdomain -verbose \
+      "${filter[@]}" -xml "$xml" > "$log" 2>&1 &
+    run=$!
+    wait $run
+    code=$?
+    # timeout leads a process group of its own; what is left in it ends here: a hung runner, which goes on after
+    # writing its stacks, and any program that a test started
+    [ $code -eq 124 ] && sleep 10
+    kill -KILL -- -$run 2>/dev/null
+    grep -av -e '\[STARTING\]$' -e '\[FINISHED\] Time:' -e '^"' -e '^  at ' -e '  Discover' -e '^  Starting:' -e '^  Finished:' \
+      -e '^=== TEST EXECUTION SUMMARY ===$' -e '^   Tests  Total:' -e '^\s*$' "$log"
+    [ -f "$xml" ] && break
+    echo "$class: run $attempt ended without results (exit code $code) in:"
+    grep -ao '[^ ]* \[STARTING\]$' "$log" | cut -d' ' -f1 | grep -vxF -f <(grep -ao '[^ ]* \[FINISHED\]' "$log" | cut -d' ' -f1)
+    awk -v RS= '/^"/ && / Tests\./' "$log" | head -25
+  done
+  if [ -f "$xml" ]; then
+    total=$(grep -o 'total="[0-9]*"' "$xml" | head -1 | grep -o '[0-9]*')
+    bad=$(( $(grep -o 'failed="[0-9]*"' "$xml" | head -1 | grep -o '[0-9]*') + $(grep -o 'errors="[0-9]*"' "$xml" | head -1 | grep -o '[0-9]*') ))
+    skipped=$(grep -o 'skipped="[0-9]*"' "$xml" | head -1 | grep -o '[0-9]*')
+    echo "$class: $((total - bad - skipped)) passed, $bad failed"
+    passed=$((passed + total - bad - skipped)) failed=$((failed + bad))
+    [ "$code" -ne 0 ] && status=$code
+  else
+    failed=$((failed + 1)) status=1
+  fi
 done
-if [ -f "$out/results.xml" ]; then
-  total=$(grep -o 'total="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
-  failed=$(grep -o 'failed="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
-  errors=$(grep -o 'errors="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
-  skipped=$(grep -o 'skipped="[0-9]*"' "$out/results.xml" | head -1 | grep -o '[0-9]*')
-  failed=$((failed + errors))
-  echo "$((total - failed - skipped)) passed, $failed failed"
-else
-  echo "0 passed, 1 failed"
-  status=1
-fi
+echo "$passed passed, $failed failed"
 exit $status

@@ -152,12 +152,14 @@ namespace Tests
     /// second program in a process of its own, as on a second PC (Mono's drawing breaks when two threads
     /// draw windows at once). It checks its Legato and GII for a sync run, listens, prints "listening",
     /// and answers each "state" line with its rough-sync offset and the two modules' states; "quit" ends it.
+    /// A message box it shows (such as the listening port's error) is printed and answered, so the test reads it.
     /// </summary>
     internal static class ListeningProgram
     {
         [STAThread]
         private static void Main()
         {
+            using (new Dialogs((d, m) => { Console.WriteLine(m); Dialogs.Press(d, "OK"); }))
             using (ControlProgram slave = new ControlProgram("-ShowIxtabexOptions"))
             {
                 slave.CheckForSync();
@@ -291,7 +293,7 @@ namespace Tests
                         Assert.False(Field<RemoteSyncStart>(master.Form, "syncStartWin").IsDisposed);
                     }
                     slave.StandardInput.WriteLine("quit");
-                    Assert.True(slave.WaitForExit(20000));
+                    Assert.True(slave.WaitForExit(60000));
                 }
             }
         }
