@@ -20,7 +20,7 @@ trap 'rm -rf "$scratch"' EXIT
 export TMPDIR="$scratch" HOME="$scratch/home"
 mkdir "$HOME"
 netns=()
-unshare -n true 2>/dev/null && command -v ip >/dev/null && netns=(unshare -n sh -c 'ip link set lo up && exec "$@"' sh)
+unshare -n ip link set lo up 2>/dev/null && netns=(unshare -n sh -c 'ip link set lo up && exec "$@"' sh)
 # Each test class runs in a Mono of its own, so no window, thread or finalizer that one class leaves behind
 # reaches another. A class whose run ends without results (Mono's runtime crashed, or the run hung past
 # 15 minutes) is run once more; a test that fails is never run again. A hung run gets SIGQUIT first, on
