@@ -27,6 +27,8 @@ unshare -n ip link set lo up 2>/dev/null && netns=(unshare -n sh -c 'ip link set
 # which Mono writes every thread's stack to the class's log; the script then names the test that did not
 # finish and shows its thread's stack.
 # Arguments (such as -method Tests.GpsTest.TsipStuffedSplitAndCorruptPackets) choose the tests of one run instead.
+# the first count of this name (the assembly's) in a results file
+count() { grep -o "$1=\"[0-9]*\"" "$xml" | head -1 | grep -o '[0-9]*'; }
 passed=0 failed=0 status=0
 classes=$(grep -ho '^    public class [A-Za-z0-9]*Test$' tests/*.cs | awk '{print $3}')
 [ $# -gt 0 ] && classes=Selected
@@ -53,9 +55,7 @@ for class in $classes; do
     awk -v RS= '/^"/ && / Tests\./' "$log" | head -25
   done
   if [ -f "$xml" ]; then
-    total=$(grep -o 'total="[0-9]*"' "$xml" | head -1 | grep -o '[0-9]*')
-    bad=$(( $(grep -o 'failed="[0-9]*"' "$xml" | head -1 | grep -o '[0-9]*') + $(grep -o 'errors="[0-9]*"' "$xml" | head -1 | grep -o '[0-9]*') ))
-    skipped=$(grep -o 'skipped="[0-9]*"' "$xml" | head -1 | grep -o '[0-9]*')
+    total=$(count total) bad=$(( $(count failed) + $(count errors) )) skipped=$(count skipped)
     echo "$class: $((total - bad - skipped)) passed, $bad failed"
     passed=$((passed + total - bad - skipped)) failed=$((failed + bad))
     [ "$code" -ne 0 ] && status=$code
