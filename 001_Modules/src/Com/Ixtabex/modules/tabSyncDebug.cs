@@ -89,7 +89,7 @@ namespace Com.Ixtabex.modules
         {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.InitialDirectory = Path.GetDirectoryName(Application.ExecutablePath);
-            dialog.CheckFileExists = false;
+            dialog.CheckFileExists = true;
             dialog.CheckPathExists = true;
             dialog.FileName = "*.rbf";
 
@@ -333,7 +333,7 @@ namespace Com.Ixtabex.modules
                 graphPos = (int)Math.Round(i * xInc) + leftMargin;
                 graphVal = (int)Math.Round((phintegList[i] - integMin) * yInc) + topMargin;
                 points[i].X = graphPos;
-                points[i].Y = graphVal;
+                points[i].Y = debugSyncParmsGraph.Height - graphVal;
             }
             e.Graphics.DrawLines(redPen, points);
             for (int i = 0; i < pwmList.Count; i++)
