@@ -491,4 +491,18 @@ namespace Com.Ixtabex
             this.createdDate = DateTime.Now;
         }
     }
+    /// <summary>
+    /// Lets the formatter that reads a log file make only this program's own types, which are all
+    /// that a log file holds; a file from elsewhere that names any other type is refused.
+    /// </summary>
+    public class LogFileBinder : System.Runtime.Serialization.SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = typeof(LogFileBinder).Assembly.GetType(typeName);
+            if (type == null)
+                throw new System.Runtime.Serialization.SerializationException("Not a log file type: " + typeName);
+            return type;
+        }
+    }
 }

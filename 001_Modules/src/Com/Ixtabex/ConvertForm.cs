@@ -562,6 +562,7 @@ namespace Com.Ixtabex {
 
 					FileStream magStream = File.OpenRead(this.textBoxSource.Lines[i]);
 					BinaryFormatter formatter = new BinaryFormatter();
+					formatter.Binder = new LogFileBinder();
 
 					GlobalFileHeader modHeader = (GlobalFileHeader)formatter.Deserialize(magStream);
 					if (modHeader.modType == "Legato")
@@ -678,6 +679,7 @@ namespace Com.Ixtabex {
 					FileStream magStream = File.OpenRead(this.textBoxSource.Lines[fileIndex]);
 					StreamWriter outFile = new StreamWriter(this.textBoxDest.Text + "_" + fileIndex.ToString());
 					BinaryFormatter formatter = new BinaryFormatter();
+					formatter.Binder = new LogFileBinder();
 
 					GlobalFileHeader modHeader = (GlobalFileHeader)formatter.Deserialize(magStream);
 					if (modHeader.modType == "Legato")
