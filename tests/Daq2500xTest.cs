@@ -77,6 +77,8 @@ namespace Tests
                 InputCheck(ch1, 0).Checked = false;
                 Field<CheckBox>(ch1, "chanUseFilterCheck").Checked = true;
                 Assert.True(config.AdcChannels[1].Filter);
+                InputCheck(ch1, 0).Checked = true;      // a second input turns it off
+                Assert.False(config.AdcChannels[1].Filter);
                 Field<TextBox[]>(ch1, "inputsText")[2].Text = "Strain";
                 Assert.Equal("Strain", ch1.InputUserName(2));
                 Select(ch1, "chanModeCombo", "Disabled");

@@ -586,6 +586,7 @@ namespace DaqModule
 				// disallow filter if more than one channel is in use
 				chanUseFilterCheck.Enabled = (anInCount == 1);
 				chanUseFilterLabel.Enabled = chanUseFilterCheck.Enabled;
+				chanConfig.Filter = (chanUseFilterCheck.Checked && chanUseFilterCheck.Enabled);
 
 				// Labels
 				if ( inputsLabel != null )
@@ -623,6 +624,7 @@ namespace DaqModule
 				// disallow filter if more than one channel is in use
 				chanUseFilterCheck.Enabled = (anInCount == 1);
 				chanUseFilterLabel.Enabled = chanUseFilterCheck.Enabled;
+				chanConfig.Filter = (chanUseFilterCheck.Checked && chanUseFilterCheck.Enabled);
 			}
 
 			RefreshData();
@@ -668,7 +670,7 @@ namespace DaqModule
 		private void inputCheck_CheckedChanged(object sender, System.EventArgs e)
 		{
 			// guard agains calls with invalid programming
-			if ( inputsCheck == null )
+			if ( inputsCheck == null || inputsCheck.Length == 0 )
 				return;
 
 			// Counts the checked inputs; the filter rule reads this count.
