@@ -135,7 +135,7 @@ namespace Modules.Daq2500xGII
             // input3Label
             // 
             this.input3Label.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.input3Label.Location = new System.Drawing.Point(2, 117);
+            this.input3Label.Location = new System.Drawing.Point(2, 165);
             this.input3Label.Name = "input3Label";
             this.input3Label.Size = new System.Drawing.Size(26, 18);
             this.input3Label.TabIndex = 22;
@@ -145,7 +145,7 @@ namespace Modules.Daq2500xGII
             // input2Label
             // 
             this.input2Label.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.input2Label.Location = new System.Drawing.Point(2, 165);
+            this.input2Label.Location = new System.Drawing.Point(2, 117);
             this.input2Label.Name = "input2Label";
             this.input2Label.Size = new System.Drawing.Size(26, 21);
             this.input2Label.TabIndex = 21;
