@@ -440,7 +440,7 @@ namespace Modules.Daq2500xGII
 
         private void inputCheck_CheckedChanged(object sender, EventArgs e)
         {
-            if (inputs == null)
+            if (inputs == null || inputs.Length == 0)
                 return;
             anInCount = 0;
             int i;
