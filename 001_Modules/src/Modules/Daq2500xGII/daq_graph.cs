@@ -1169,6 +1169,10 @@ namespace Modules.Daq2500xGII
 
 		private void ReGenBackBit(int theX, int theY, Graphics theGraphic)
 		{
+			if(backBitmap != null)
+			{
+				backBitmap.Dispose();
+			}
 			if((theX <= 0) || (theY <= 0) || (theGraphic == null))
 			{
 				backBitmap = null;
@@ -1280,6 +1284,7 @@ namespace Modules.Daq2500xGII
 				g.DrawLine(gridPen, (float)rx, (float)borders.y0, 
 					(float)(rx), (float)(borders.y0+visibleY));
 			}
+			g.Dispose();
 
 	}
 
@@ -1323,11 +1328,19 @@ namespace Modules.Daq2500xGII
 			// if we use a nominal size that is smaller - otherwise, match our pic size
 			if(forceRedraw)
 			{
-				Graphics g_ = graphPictureBox.CreateGraphics();
-				ReGenBackBit((int)cwidth, (int)cheight, g_);
-				// This is cleared only here, once the back bitmap matches the current settings.
-				graphSettingsChanged = false;
-				graphBitmap = new Bitmap((int)cwidth, (int)cheight, g_);
+				using(Graphics g_ = graphPictureBox.CreateGraphics())
+				{
+					ReGenBackBit((int)cwidth, (int)cheight, g_);
+					// This is cleared only here, once the back bitmap matches the current settings.
+					graphSettingsChanged = false;
+					Bitmap oldGraphBitmap = graphBitmap;
+					graphBitmap = new Bitmap((int)cwidth, (int)cheight, g_);
+					if(oldGraphBitmap != null)
+					{
+						graphPictureBox.Image = graphBitmap;
+						oldGraphBitmap.Dispose();
+					}
+				}
 			}
 
 			// Every frame starts from the cached grid in backBitmap, and only the traces are drawn
@@ -1339,6 +1352,7 @@ namespace Modules.Daq2500xGII
 			// only draw rest of stuff if vvalid data
 			if(daqData == null)
 			{
+				bg.Dispose();
 				graphPictureBox.Image = graphBitmap;
 				return;
 			}
@@ -1515,6 +1529,7 @@ namespace Modules.Daq2500xGII
 			this.oldAcquisitionData = daqData;
 			this.oldgWidth = cwidth;
 			this.oldgHeight = cheight;
+			bg.Dispose();
 			graphPictureBox.Image = graphBitmap;
 		}
 
