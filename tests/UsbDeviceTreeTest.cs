@@ -51,6 +51,9 @@ namespace Tests
                 added.Clear();
                 list.Write(all);
                 Assert.True(DeviceList.Pump(() => added.Contains("DQ0007/FB13"), 20), "no NodeAdded after plugging back");
+                // and it takes a number that no other module holds
+                int[] numbers = Enumerable.Range(0, tree.FbUsbDevCount).Select(tree.FbUsbDev).Select(d => d.Index()).ToArray();
+                Assert.Equal(numbers.Length, numbers.Distinct().Count());
             }
         }
 

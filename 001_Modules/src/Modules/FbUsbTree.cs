@@ -346,7 +346,7 @@ namespace Modules
                     ushort[] t = new ushort[1];
                     languageList = t;
                 }
-                if (languageList == null)
+                if (languageList == null || languageList.Length == 0)
                 {
                     ushort[] t = new ushort[1];
                     languageList = t;
@@ -546,9 +546,13 @@ namespace Modules
             // Do sync thingo            
             SyncTree(usbTree.Nodes, actualHubList);
 
-            // The counter starts from 0 on each refresh, but only devices without an index take a
-            // number.
+            // The counter starts above the highest index already held, and only devices without an
+            // index take a number.
             int FiberbyteIndex = 0;
+            for (int j = 0; j < usbTree.Nodes.Count; j++)
+            {
+                NextFiberbyteIndex(usbTree.Nodes[j], ref FiberbyteIndex);
+            }
             for (int j = 0; j < usbTree.Nodes.Count; j++)
             {
                 AddFiberbyteModule(usbTree.Nodes[j], ref FiberbyteIndex);
@@ -885,8 +889,12 @@ namespace Modules
                         if (tmpUsbDevice.path == refDeviceTree[j].path)
                         {
                             tmpUsbDevice.children = refDeviceTree[j].children;
-                            // Indexes the fresh ports list using the retained list's count, so
-                            // both are expected to be the same length for a given path.
+                            // The retained list is first brought to the fresh list's length, so
+                            // both can be indexed together.
+                            while (tmpUsbDevice.ports.Count > refDeviceTree[j].ports.Count)
+                                tmpUsbDevice.ports.RemoveAt(tmpUsbDevice.ports.Count - 1);
+                            while (tmpUsbDevice.ports.Count < refDeviceTree[j].ports.Count)
+                                tmpUsbDevice.ports.Add(null);
                             for (int k = 0; k < tmpUsbDevice.ports.Count; k++)
                             {
                                 if (tmpUsbDevice.ports[k] != null && refDeviceTree[j].ports[k] != null)
@@ -1008,6 +1016,20 @@ namespace Modules
             return false;
         }
 
+        private void                     NextFiberbyteIndex(TreeNode targetNode, ref int nextIndex)
+        {
+            if (targetNode.Tag is UsbDevice)
+            {
+                UsbDevice      tmpDevice = (UsbDevice)(targetNode.Tag);
+                if (tmpDevice.index >= nextIndex)
+                    nextIndex = tmpDevice.index + 1;
+            }
+            for (int i = 0; i < targetNode.Nodes.Count; i++)
+            {
+                NextFiberbyteIndex(targetNode.Nodes[i], ref nextIndex);
+            }
+        }
+
         private void usbTree_AfterSelect(object sender, TreeViewEventArgs e)
         {
             if (!(e.Node.Tag is UsbDevice))
@@ -1093,7 +1115,11 @@ namespace Modules
                             e.Node.TreeView.LabelEdit = false;
                             return;
                         }
-                        ((IUsbDev)(usbDevice)).SetText(e.Label);
+                        if (newText != null)
+                        {
+                            e.CancelEdit = true;
+                            ((IUsbDev)(usbDevice)).SetText(newText);
+                        }
                     }
                 }
                 else
@@ -1184,6 +1210,16 @@ namespace Modules
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                if (usbMonitor != null)
+                    usbMonitor.Event = null;
+                if (updateTimer != null)
+                {
+                    updateTimer.Stop();
+                    updateTimer.Dispose();
+                }
             }
             base.Dispose(disposing);
         }
