@@ -532,7 +532,10 @@ namespace Modules.Legato
 
             // Before any inputs are set, the background is cleared only, with no bands or grid.
             if (inputsList == null)
+            {
+                g.Dispose();
                 return;
+            }
 
             for (int i = 0; i < inputsList.Length; i++)
                 g.FillRectangle(new SolidBrush(Color.WhiteSmoke), new Rectangle(lftBord, yChanTop + yChanSpace * i + yChanOffset, rhtBord - lftBord, yChanHeight));
@@ -580,6 +583,7 @@ namespace Modules.Legato
             g.DrawLine(p, lftBord, topBord, rhtBord, topBord);     // horiz
             g.DrawLine(p, lftBord, botBord, rhtBord, botBord);
             g.DrawLine(p, rhtBord, botBord, rhtBord, topBord);
+            g.Dispose();
         }
 
         private void DrawGraph()
@@ -613,11 +617,16 @@ namespace Modules.Legato
             if (redrawBack)
             {
                 Graphics gr = graphBox.CreateGraphics();
+                if (backBitmap != null)
+                    backBitmap.Dispose();
                 ReGenBackBit((int)gWidth, (int)gHeight, gr);
 
                 graphSettingsChanged = false;
 
+                if (graphBitmap != null)
+                    graphBitmap.Dispose();
                 graphBitmap = new Bitmap((int)gWidth, (int)gHeight, gr);
+                gr.Dispose();
             }
 
             Graphics g = Graphics.FromImage(graphBitmap);
@@ -627,6 +636,7 @@ namespace Modules.Legato
             // Without data only the grid is shown.
             if (acqData == null)
             {
+                g.Dispose();
                 graphBox.Invalidate();
                 return;
             }
@@ -891,7 +901,7 @@ namespace Modules.Legato
             oldgWidth = gWidth;
             oldgHeight = gHeight;
 
-
+            g.Dispose();
             graphBox.Invalidate();
         }
 
