@@ -235,6 +235,8 @@ namespace Tests
                 DataGridView grid = Find<DataGridView>(output, "outputGrid");
                 Assert.Equal(new[] { "1X000", "0X000", "1X000", "0X000", "1X000", "1X000", "0X000", "0X000" },
                     grid.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value != null).Select(r => (string)r.Cells[2].Value));
+                // a double click on a channel cell of the empty new row changes nothing
+                Call(output, "outputGrid_CellMouseDoubleClick", grid, new DataGridViewCellMouseEventArgs(3, grid.NewRowIndex, 0, 0, new MouseEventArgs(MouseButtons.Left, 2, 0, 0, 0)));
                 Call(output, "outputGrid_Leave", grid, EventArgs.Empty);
                 Assert.Equal("0H 5L 20H 25L 30H 45L 60L", Events(io0));
                 Assert.Equal(legato_engine.PatternEmptyBehavour.emptyLoopBack, io0.PatternEmptyMode());
@@ -246,6 +248,21 @@ namespace Tests
                 Assert.Equal(new ushort[] { 0xC005, 0x800F, 0xC005, 0x8005, 0xC00F, 0x800F }, ((SimLegatoChannel)device.ChannelList[0]).Pattern);
                 Assert.True(((SimLegatoChannel)device.ChannelList[0]).PatternLoops);
                 Assert.Equal(new ushort[] { 0xC014, 0x8014 }, ((SimLegatoChannel)device.ChannelList[1]).Pattern);
+
+                // a repeating pattern whose only event is at tick 0 is drawn out to the edge, and the paint ends
+                io0.PatternEventsClear();
+                io0.PatternEventAdd(0, true);
+                io0.PatternEmptyModeSet(legato_engine.PatternEmptyBehavour.emptyLoopBack);
+                using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(view.Width, view.Height))
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image))
+                {
+                    Thread paint = new Thread(() => Call(output, "panel1_Paint", view, new PaintEventArgs(g, view.ClientRectangle)));
+                    paint.Start();
+                    bool ended = paint.Join(10000);
+                    io0.PatternEventAdd(10, false);     // a paint that went on ends once the pattern has a length
+                    paint.Join();
+                    Assert.True(ended, "the paint went on");
+                }
             }
         }
 

@@ -550,6 +550,12 @@ namespace Modules.Legato
                                                 break;
                                             }
 
+                                            if (outputsList[k].io.PatternEvent(outputsList[k].io.PatternEventCount() - 1).tick == 0)
+                                            {
+                                                g.DrawLine(draw, tpos, ybase - xLast, rt, ybase - xLast);
+                                                break;
+                                            }
+
                                             offset += outputsList[k].io.PatternEvent(outputsList[k].io.PatternEventCount() - 1).tick;
                                         }
                                     }
@@ -2130,6 +2136,7 @@ namespace Modules.Legato
             // Only the channel cells of enabled user-defined outputs toggle. The bit pattern is
             // then rebuilt from all channel cells.
             if (e.RowIndex >= 0 &&
+                 !outputGrid.Rows[e.RowIndex].IsNewRow &&
                  e.ColumnIndex >= 3 &&
                  outputsList[e.ColumnIndex - 3].OutputMode == OutputModeType.userDefined && 
                  outputsList[e.ColumnIndex - 3].Enabled)
