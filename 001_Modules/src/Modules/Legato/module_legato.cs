@@ -681,7 +681,10 @@ namespace Modules.Legato
             }
 
             if (RValue != "")
+            {
+                LogFileClose();
                 RValue = UserName + "\n" + RValue + "\n";
+            }
             else TimerTick(true);
 
             return RValue;
@@ -940,8 +943,6 @@ namespace Modules.Legato
                 // put it in the data dir.
                 fullLogFileName = cs.CheckAppendDataDir(fullLogFileName);
 
-                // a start that was refused after opening the file left it open
-                LogFileClose();
                 logStream = File.Create(fullLogFileName);
 
                 BinaryFormatter theFormatter = new BinaryFormatter();
