@@ -68,10 +68,17 @@ namespace Tests
                 DateTime utc = DateTime.Parse(Find<TextBox>(hub, "UTCTimeText").Text);
                 Assert.InRange((DateTime.UtcNow - utc).TotalSeconds, -3, 3);
                 Assert.NotEqual("", Find<TextBox>(hub, "gpsStatusText").Text);
-                // the Geographic Location tab writes its map page, centred on the position, to the temp folder
+                // the Geographic Location tab writes its map page, centred on the position, to the temp folder, with
+                // a dot in the numbers also where the culture writes a comma
                 string map = Path.Combine(Path.GetTempPath(), "temp.html");
                 File.Delete(map);
+                System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                Thread.Sleep(1100);
+                hub.TimerTick(true);
+                Assert.Equal("51,500", Find<TextBox>(hub, "latitudeText").Text);
                 Find<TabControl>(hub, "tabs").SelectedTab = Find<TabPage>(hub, "tabMap");
+                Thread.CurrentThread.CurrentCulture = culture;
                 Assert.Contains("new GLatLng(51.500, -0.120)", File.ReadAllText(map));
             }
             using (new DeviceList("MH0063 FB11 - 1"))

@@ -601,8 +601,8 @@ namespace Modules.MasterHub
             // No map is built until a position has been shown in the latitude box.
             if (this.latitudeText.Text != "")
             {
-                System.String latString = this.latitudeText.Text;
-                System.String longString = this.longitudeText.Text;
+                System.String latString = Double.Parse(this.latitudeText.Text, System.Globalization.CultureInfo.CurrentCulture).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture);
+                System.String longString = Double.Parse(this.longitudeText.Text, System.Globalization.CultureInfo.CurrentCulture).ToString("0.000", System.Globalization.CultureInfo.InvariantCulture);
                 System.String mapFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "temp.html");
                 System.IO.StreamWriter theFile = new System.IO.StreamWriter(mapFile);
                 theFile.WriteLine("<!DOCTYPE html PUBLIC " + '"' + "-//W3C//DTD XHTML 1.0 Strict//EN" + '"');
@@ -629,8 +629,8 @@ namespace Modules.MasterHub
                 theFile.WriteLine("      if (GBrowserIsCompatible()) {");
                 theFile.WriteLine("        var map = new GMap2(document.getElementById(" + '"' + "map" + '"' + "), {mapTypes:[G_HYBRID_TYPE]});");
                 theFile.WriteLine("	map.addControl(new GLargeMapControl());");
-                // The latitude and longitude strings are inserted as shown in the text boxes, with
-                // three decimals.
+                // The latitude and longitude strings are the text box values, written with three
+                // decimals and a dot as the decimal separator.
                 theFile.WriteLine("        map.setCenter(new GLatLng(" + latString + ", " + longString + "), 3);");
                 theFile.WriteLine("      }");
                 theFile.WriteLine("      var point = new GLatLng(" + latString + ", " + longString + ");");
