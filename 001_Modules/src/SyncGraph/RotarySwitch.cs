@@ -203,6 +203,16 @@ namespace SyncGraph
             {
                 this.components.Dispose();
             }
+            if (disposing && this.backGraphic != null)
+            {
+                this.backGraphic.Dispose();
+                this.backGraphic = null;
+            }
+            if (disposing && this.backBitmap != null)
+            {
+                this.backBitmap.Dispose();
+                this.backBitmap = null;
+            }
             base.Dispose(disposing);
         }
         private void InitializeComponent()
@@ -222,6 +232,14 @@ namespace SyncGraph
         /// </summary>
         private void ReGenBackBit()
         {
+            if (this.backGraphic != null)
+            {
+                this.backGraphic.Dispose();
+            }
+            if (this.backBitmap != null)
+            {
+                this.backBitmap.Dispose();
+            }
             this.backBitmap = new Bitmap(base.Width, base.Height);
             this.backGraphic = Graphics.FromImage(this.backBitmap);
             this.backGraphic.Clear(Color.Transparent);
