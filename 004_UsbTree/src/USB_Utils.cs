@@ -429,7 +429,7 @@ namespace UsbTree
           ushort[] languageList2 = { 0 };
           languageList = languageList2;
         }
-        if (languageList == null)
+        if (languageList == null || languageList.Length == 0)
         {
           ushort[] languageList2 = { 0 };
           languageList = languageList2;
