@@ -138,17 +138,17 @@ namespace Com.Ixtabex
             // Defaults to the last slot, so a name not already in the list pushes the oldest entry
             // out. Example: ["a","b","c","d"] with "c" gives ["c","a","b","d"]; with "e" gives
             // ["e","a","b","c"].
-            int num = 3;
+            int slot = 3;
             for (int i = 0; i < this.savedDefaults.lastProjName.Length; i++)
             {
                 if (theFileName == this.savedDefaults.lastProjName[i])
                 {
-                    num = i;
+                    slot = i;
                 }
             }
             // Assumes the list has at least four slots; a shorter array read from the file would
             // index out of range here.
-            for (int j = num; j > 0; j--)
+            for (int j = slot; j > 0; j--)
             {
                 this.savedDefaults.lastProjName[j] = this.savedDefaults.lastProjName[j - 1];
             }
@@ -287,10 +287,10 @@ namespace Com.Ixtabex
         public string MapDocDir(string theFileName)
         {
             string path = Application.StartupPath;
-            int num = path.LastIndexOf("\\");
-            if (num >= 0)
+            int lastSlash = path.LastIndexOf("\\");
+            if (lastSlash >= 0)
             {
-                path = path.Substring(0, num);
+                path = path.Substring(0, lastSlash);
             }
             path += "\\doc";
             string[] files = Directory.Exists(path) ? Directory.GetFiles(path, theFileName) : new string[0];
@@ -313,26 +313,22 @@ namespace Com.Ixtabex
         /// </summary>
         public string ConfigFileName()
         {
-            string text = "\\controlcenter_config.xml";
+            string fileName = "\\controlcenter_config.xml";
             string path = Application.StartupPath;
-            string result;
             for (int i = 0; i < 4; i++)
             {
-                if (File.Exists(path + text))
+                if (File.Exists(path + fileName))
                 {
-                    result = path + text;
-                    return result;
+                    return path + fileName;
                 }
                 DirectoryInfo parent = Directory.GetParent(path);
                 if (parent == null)
                 {
-                    result = "";
-                    return result;
+                    return "";
                 }
                 path = parent.FullName;
             }
-            result = "";
-            return result;
+            return "";
         }
         private CommonSettings.DefaultValues ReadDefaults(string theFileName)
         {
@@ -348,8 +344,7 @@ namespace Com.Ixtabex
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(CommonSettings.DefaultValues));
                     using (FileStream fileStream = new FileStream(theFileName, FileMode.Open))
                     {
-                        CommonSettings.DefaultValues result2 = (CommonSettings.DefaultValues)xmlSerializer.Deserialize(fileStream);
-                        result = result2;
+                        result = (CommonSettings.DefaultValues)xmlSerializer.Deserialize(fileStream);
                     }
                 }
             }
