@@ -170,20 +170,20 @@ namespace SyncGraph
         {
             this.rawValue = targetValue;
             // Starts at double.MaxValue so the first mark always becomes the current best.
-            double num = 1.7976931348623157E+308;
-            int num2 = -1;
+            double bestDistance = double.MaxValue;
+            int bestTick = -1;
             for (int i = 0; i < this.dialSettings.Count; i++)
             {
-                if (num > Math.Abs(this.dialSettings[i].dialValue - targetValue))
+                if (bestDistance > Math.Abs(this.dialSettings[i].dialValue - targetValue))
                 {
-                    num = Math.Abs(this.dialSettings[i].dialValue - targetValue);
-                    num2 = i;
+                    bestDistance = Math.Abs(this.dialSettings[i].dialValue - targetValue);
+                    bestTick = i;
                 }
             }
             bool result;
-            if (num2 >= 0)
+            if (bestTick >= 0)
             {
-                this.selectedTick = num2;
+                this.selectedTick = bestTick;
                 base.Invalidate();
                 if (this.Change != null)
                 {
@@ -247,38 +247,37 @@ namespace SyncGraph
             {
                 return;
             }
-            float num = 0f;
-            float num2 = 0f;
+            float widestLabel = 0f;
+            float labelHeight = 0f;
             for (int i = 0; i < this.dialSettings.Count; i++)
             {
                 // Widest label and label height reserve room outside the circle so the labels are
                 // not clipped.
-                if (num < this.backGraphic.MeasureString(this.dialSettings[i].dialLabel, this.Font).Width)
+                if (widestLabel < this.backGraphic.MeasureString(this.dialSettings[i].dialLabel, this.Font).Width)
                 {
-                    SizeF sizeF = this.backGraphic.MeasureString(this.dialSettings[i].dialLabel, this.Font);
-                    num = sizeF.Width;
+                    widestLabel = this.backGraphic.MeasureString(this.dialSettings[i].dialLabel, this.Font).Width;
                 }
-                if (this.dialSettings[i].dialLabel != "" && num2 < (float)this.Font.Height)
+                if (this.dialSettings[i].dialLabel != "" && labelHeight < this.Font.Height)
                 {
-                    num2 = (float)this.Font.Height;
+                    labelHeight = this.Font.Height;
                 }
             }
             // Angle between marks. Example: 5 marks give 2π/5 ≈ 1.257 rad.
-            float num3 = (float)(6.2831853071795862 / (double)this.dialSettings.Count);
+            float markStep = (float)(2 * Math.PI / this.dialSettings.Count);
             // First mark sits at (π + step)/2 radians; with y pointing down this is lower left,
             // and later marks go clockwise. With 5 marks it is ≈ 2.199 rad.
-            float num4 = (float)((3.1415926535897931 + (double)num3) / 2.0);
+            float firstMarkAngle = (float)((Math.PI + markStep) / 2.0);
             this.centX = (float)(base.Width / 2);
             this.centY = (float)(base.Height / 2);
             // Takes the smaller of the vertical and horizontal space left after the labels and a
             // 5-pixel margin, so the dial fits both ways.
-            if ((float)(base.Height / 2) - num2 - 5f < (float)(base.Width / 2) - num - 5f)
+            if ((float)(base.Height / 2) - labelHeight - 5f < (float)(base.Width / 2) - widestLabel - 5f)
             {
-                this.dialRadius = (float)(base.Height / 2) - num2 - 5f;
+                this.dialRadius = (float)(base.Height / 2) - labelHeight - 5f;
             }
             else
             {
-                this.dialRadius = (float)(base.Width / 2) - num - 5f;
+                this.dialRadius = (float)(base.Width / 2) - widestLabel - 5f;
             }
             // Control too small for the labels: the bitmap stays blank and angles keep earlier
             // values.
@@ -286,96 +285,96 @@ namespace SyncGraph
             {
                 return;
             }
-            Pen pen = new Pen(SystemColors.ControlDark, 3f);
-            Pen pen2 = new Pen(SystemColors.ControlLightLight, 3f);
-            Pen pen3 = new Pen(Color.Black);
-            SolidBrush brush = new SolidBrush(SystemColors.ControlText);
+            Pen darkPen = new Pen(SystemColors.ControlDark, 3f);
+            Pen lightPen = new Pen(SystemColors.ControlLightLight, 3f);
+            Pen blackPen = new Pen(Color.Black);
+            SolidBrush textBrush = new SolidBrush(SystemColors.ControlText);
             if (this.borderLeft)
             {
-                this.backGraphic.DrawLine(pen3, 0, base.Height - 1, 0, 0);
+                this.backGraphic.DrawLine(blackPen, 0, base.Height - 1, 0, 0);
             }
             if (this.borderRight)
             {
-                this.backGraphic.DrawLine(pen3, base.Width - 1, 0, base.Width - 1, base.Height);
+                this.backGraphic.DrawLine(blackPen, base.Width - 1, 0, base.Width - 1, base.Height);
             }
             if (this.borderTop)
             {
-                this.backGraphic.DrawLine(pen3, 0, 0, base.Width - 1, 0);
+                this.backGraphic.DrawLine(blackPen, 0, 0, base.Width - 1, 0);
             }
             if (this.borderBot)
             {
-                this.backGraphic.DrawLine(pen3, base.Width - 1, base.Height - 1, 0, base.Height - 1);
+                this.backGraphic.DrawLine(blackPen, base.Width - 1, base.Height - 1, 0, base.Height - 1);
             }
             // Two half-circle arcs in dark and light colours give a bevelled edge, dark on the
             // lower right and light on the upper left.
-            this.backGraphic.DrawArc(pen, (int)(this.centX - this.dialRadius), (int)(this.centY - this.dialRadius), (int)(this.dialRadius * 2f), (int)(this.dialRadius * 2f), -45, 180);
-            this.backGraphic.DrawArc(pen2, (int)(this.centX - this.dialRadius), (int)(this.centY - this.dialRadius), (int)(this.dialRadius * 2f), (int)(this.dialRadius * 2f), 135, 180);
+            this.backGraphic.DrawArc(darkPen, (int)(this.centX - this.dialRadius), (int)(this.centY - this.dialRadius), (int)(this.dialRadius * 2f), (int)(this.dialRadius * 2f), -45, 180);
+            this.backGraphic.DrawArc(lightPen, (int)(this.centX - this.dialRadius), (int)(this.centY - this.dialRadius), (int)(this.dialRadius * 2f), (int)(this.dialRadius * 2f), 135, 180);
             for (int j = 0; j < this.dialSettings.Count; j++)
             {
-                float num5 = num4 + num3 * (float)j;
+                float markAngle = firstMarkAngle + markStep * j;
                 // Keeps angles in 0 to 2π so the label ranges below and the mouse hit test compare
                 // like with like.
-                if ((double)num5 > 6.2831853071795862)
+                if (markAngle > 2 * Math.PI)
                 {
-                    num5 = (float)((double)num5 - 6.2831853071795862);
+                    markAngle = (float)(markAngle - 2 * Math.PI);
                 }
                 // DialSettings is a struct, so the element is copied, changed and stored back;
                 // changing the list item directly would not compile.
-                RotarySwitch.DialSettings value = this.dialSettings[j];
-                value.dialAngle = num5;
-                this.dialSettings[j] = value;
-                float num6 = (float)(Math.Cos((double)num5) * (double)(this.dialRadius + 1f) + (double)this.centX);
-                float num7 = (float)(Math.Sin((double)num5) * (double)(this.dialRadius + 1f) + (double)this.centY);
-                float num8 = (float)(Math.Cos((double)num5) * (double)(this.dialRadius + 5f) + (double)this.centX);
-                float num9 = (float)(Math.Sin((double)num5) * (double)(this.dialRadius + 5f) + (double)this.centY);
-                this.backGraphic.DrawLine(pen3, num6, num7, num8, num9);
+                RotarySwitch.DialSettings setting = this.dialSettings[j];
+                setting.dialAngle = markAngle;
+                this.dialSettings[j] = setting;
+                float tickX1 = (float)(Math.Cos(markAngle) * (this.dialRadius + 1f) + this.centX);
+                float tickY1 = (float)(Math.Sin(markAngle) * (this.dialRadius + 1f) + this.centY);
+                float tickX2 = (float)(Math.Cos(markAngle) * (this.dialRadius + 5f) + this.centX);
+                float tickY2 = (float)(Math.Sin(markAngle) * (this.dialRadius + 5f) + this.centY);
+                this.backGraphic.DrawLine(blackPen, tickX1, tickY1, tickX2, tickY2);
                 // Label anchoring by angle sector: near straight up it is centred above the tick,
                 // then shifts so the text grows away from the circle on each side.
-                if ((double)num5 >= 4.5238934211693023 && (double)num5 <= 4.8694686130641794)
+                if (markAngle >= 4.5238934211693023 && markAngle <= 4.8694686130641794)
                 {
-                    this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, brush, num8 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width / 2f, num9 - (float)this.Font.Height);
+                    this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, textBrush, tickX2 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width / 2f, tickY2 - this.Font.Height);
                 }
                 else
                 {
-                    if ((double)num5 >= 4.8694686130641794 && (double)num5 <= 5.4977871437821384)
+                    if (markAngle >= 4.8694686130641794 && markAngle <= 5.4977871437821384)
                     {
-                        this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, brush, num8, num9 - (float)this.Font.Height);
+                        this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, textBrush, tickX2, tickY2 - this.Font.Height);
                     }
                     else
                     {
-                        if ((double)num5 > 5.4977871437821384 && (double)num5 <= 6.2831853071795862 || (double)num5 >= 0.0 && (double)num5 <= 0.78539816339744828)
+                        if (markAngle > 5.4977871437821384 && markAngle <= 2 * Math.PI || markAngle >= 0.0 && markAngle <= 0.78539816339744828)
                         {
-                            this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, brush, num8, num9 - this.Font.Height / 2);
+                            this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, textBrush, tickX2, tickY2 - this.Font.Height / 2);
                         }
                         else
                         {
-                            if ((double)num5 >= 0.78539816339744828 && (double)num5 <= 1.3823007675795094)
+                            if (markAngle >= 0.78539816339744828 && markAngle <= 1.3823007675795094)
                             {
-                                this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, brush, num8, num9);
+                                this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, textBrush, tickX2, tickY2);
                             }
                             else
                             {
-                                if ((double)num5 >= 1.3823007675795094 && (double)num5 <= 1.727875959474386)
+                                if (markAngle >= 1.3823007675795094 && markAngle <= 1.727875959474386)
                                 {
-                                    this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, brush, num8 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width / 2f, num9);
+                                    this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, textBrush, tickX2 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width / 2f, tickY2);
                                 }
                                 else
                                 {
-                                    if ((double)num5 >= 1.727875959474386 && (double)num5 <= 2.3561944901923448)
+                                    if (markAngle >= 1.727875959474386 && markAngle <= 2.3561944901923448)
                                     {
-                                        this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, brush, num8 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width, num9);
+                                        this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, textBrush, tickX2 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width, tickY2);
                                     }
                                     else
                                     {
-                                        if ((double)num5 > 2.3561944901923448 && (double)num5 < 3.9269908169872414)
+                                        if (markAngle > 2.3561944901923448 && markAngle < 3.9269908169872414)
                                         {
-                                            this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, brush, num8 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width, num9 - this.Font.Height / 2);
+                                            this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, textBrush, tickX2 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width, tickY2 - this.Font.Height / 2);
                                         }
                                         else
                                         {
-                                            if ((double)num5 >= 3.9269908169872414 && (double)num5 <= 4.5238934211693023)
+                                            if (markAngle >= 3.9269908169872414 && markAngle <= 4.5238934211693023)
                                             {
-                                                this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, brush, num8 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width, num9 - (float)this.Font.Height);
+                                                this.backGraphic.DrawString(this.dialSettings[j].dialLabel, this.Font, textBrush, tickX2 - this.backGraphic.MeasureString(this.dialSettings[j].dialLabel, this.Font).Width, tickY2 - this.Font.Height);
                                             }
                                         }
                                     }
@@ -389,20 +388,20 @@ namespace SyncGraph
         private void RadioDial_Paint(object sender, PaintEventArgs e)
         {
             Graphics graphics = e.Graphics;
-            SolidBrush brush = new SolidBrush(Color.DimGray);
-            SolidBrush brush2 = new SolidBrush(Color.Gray);
+            SolidBrush rimBrush = new SolidBrush(Color.DimGray);
+            SolidBrush faceBrush = new SolidBrush(Color.Gray);
             graphics.DrawImage(this.backBitmap, 0, 0);
             // Knob radius scales with the dial, one fifth of it, and sits inside the rim by that
             // radius plus 4 pixels.
-            float num = this.dialRadius / 5f;
+            float knobRadius = this.dialRadius / 5f;
             if (this.selectedTick >= 0 && this.selectedTick < this.dialSettings.Count)
             {
-                float num2 = (float)(Math.Cos((double)this.dialSettings[this.selectedTick].dialAngle) * (double)(this.dialRadius - num - 4f) + (double)this.centX);
-                float num3 = (float)(Math.Sin((double)this.dialSettings[this.selectedTick].dialAngle) * (double)(this.dialRadius - num - 4f) + (double)this.centY);
-                graphics.FillEllipse(brush, (float)((int)(num2 - num)), (float)((int)(num3 - num)), num * 2f, num * 2f);
+                float knobX = (float)(Math.Cos(this.dialSettings[this.selectedTick].dialAngle) * (this.dialRadius - knobRadius - 4f) + this.centX);
+                float knobY = (float)(Math.Sin(this.dialSettings[this.selectedTick].dialAngle) * (this.dialRadius - knobRadius - 4f) + this.centY);
+                graphics.FillEllipse(rimBrush, (float)((int)(knobX - knobRadius)), (float)((int)(knobY - knobRadius)), knobRadius * 2f, knobRadius * 2f);
                 // Inner fill is 2 pixels smaller and drawn over the outer one to form a rim.
-                num -= 2f;
-                graphics.FillEllipse(brush2, (float)((int)(num2 - num)), (float)((int)(num3 - num)), num * 2f - 2f, num * 2f - 2f);
+                knobRadius -= 2f;
+                graphics.FillEllipse(faceBrush, (float)((int)(knobX - knobRadius)), (float)((int)(knobY - knobRadius)), knobRadius * 2f - 2f, knobRadius * 2f - 2f);
             }
         }
         private void RotarySwitch_Resize(object sender, EventArgs e)
@@ -441,28 +440,28 @@ namespace SyncGraph
         {
             if (e.Button == MouseButtons.Left)
             {
-                float num;
+                float pointerAngle;
                 if (e.X > this.centX && e.Y > this.centY)
                 {
-                    num = (float)Math.Atan((double)((e.Y - this.centY) / (e.X - this.centX)));
+                    pointerAngle = (float)Math.Atan((e.Y - this.centY) / (e.X - this.centX));
                 }
                 else
                 {
                     if (e.X < this.centX && e.Y > this.centY)
                     {
-                        num = (float)(3.1415926535897931 - Math.Atan((double)((e.Y - this.centY) / (this.centX - e.X))));
+                        pointerAngle = (float)(Math.PI - Math.Atan((e.Y - this.centY) / (this.centX - e.X)));
                     }
                     else
                     {
                         if (e.X < this.centX && e.Y < this.centY)
                         {
-                            num = (float)(3.1415926535897931 + Math.Atan((double)((this.centY - e.Y) / (this.centX - e.X))));
+                            pointerAngle = (float)(Math.PI + Math.Atan((this.centY - e.Y) / (this.centX - e.X)));
                         }
                         else
                         {
                             if (e.X > this.centX && e.Y < this.centY)
                             {
-                                num = (float)(6.2831853071795862 - Math.Atan((double)((this.centY - e.Y) / (e.X - this.centX))));
+                                pointerAngle = (float)(2 * Math.PI - Math.Atan((this.centY - e.Y) / (e.X - this.centX)));
                             }
                             else
                             {
@@ -473,31 +472,31 @@ namespace SyncGraph
                         }
                     }
                 }
-                if (num < 0f)
+                if (pointerAngle < 0f)
                 {
-                    num = (float)((double)num + 6.2831853071795862);
+                    pointerAngle = (float)(pointerAngle + 2 * Math.PI);
                 }
-                if ((double)num > 6.2831853071795862)
+                if (pointerAngle > 2 * Math.PI)
                 {
-                    num = (float)((double)num - 6.2831853071795862);
+                    pointerAngle = (float)(pointerAngle - 2 * Math.PI);
                 }
-                int num2 = 0;
-                float num3 = 6.2831853f;
+                int nearestTick = 0;
+                float nearestDistance = 6.2831853f;
                 for (int i = 0; i < this.dialSettings.Count; i++)
                 {
                     // Plain difference without wrap-around, so near 0/2π a mark on the other side
                     // of the seam can lose to a farther one.
-                    float num4 = Math.Abs(num - this.dialSettings[i].dialAngle);
-                    if (num4 < num3)
+                    float angleDistance = Math.Abs(pointerAngle - this.dialSettings[i].dialAngle);
+                    if (angleDistance < nearestDistance)
                     {
-                        num3 = num4;
-                        num2 = i;
+                        nearestDistance = angleDistance;
+                        nearestTick = i;
                     }
                 }
                 // Changed is raised only when the selection actually moves, unlike SetValue.
-                if (num2 >= 0 && num2 != this.selectedTick)
+                if (nearestTick >= 0 && nearestTick != this.selectedTick)
                 {
-                    this.selectedTick = num2;
+                    this.selectedTick = nearestTick;
                     this.rawValue = this.SwValue();
                     base.Invalidate();
                     if (this.Change != null)
