@@ -168,11 +168,15 @@ namespace Tests
 
                 // the wizard of output 2: 2.5 MHz
                 Button channel2 = Find<Panel>(output, "outputButsPanel").Controls.OfType<Button>().Single(b => 1.Equals(b.Tag));
+                string inKHz = null;
                 using (new Dialogs((d, m) =>
                 {
                     Find<RadioButton>(d, "outTypeFreqRadio").Checked = true;
                     Find<ComboBox>(d, "outFreqUnitsCombo").SelectedIndex = 0;
                     Find<TextBox>(d, "outFreqEdit").Text = "2.5";
+                    Find<ComboBox>(d, "outFreqUnitsCombo").SelectedIndex = 1;     // the same frequency in kHz
+                    inKHz = Find<TextBox>(d, "outFreqEdit").Text;
+                    Find<ComboBox>(d, "outFreqUnitsCombo").SelectedIndex = 0;
                     Dialogs.Press(d, "OK");
                 }))
                     channel2.PerformClick();
@@ -180,6 +184,7 @@ namespace Tests
                 Assert.Equal(2.5e6, io1.OutputFreq());
                 Assert.Equal(Com.Ixtabex.DataDef.FreqBase.MHz, io1.OutputFreqBase());
                 Assert.EndsWith("Output, 2.500000 MHz", channel2.Text);
+                Assert.Equal(2500.ToString("#0.000000"), inKHz);
 
                 // output 1 on the graphical editor: band 1 lies at y 25..55, a 5 ns tick is pixels_Tick wide after 20
                 Panel view = Find<Panel>(output, "panel1");
@@ -300,6 +305,16 @@ namespace Tests
                 Assert.Equal(module_base.ModState.modStateConfiguration, panel.ModuleState);
                 Assert.False(panel.DataUpdate());
                 Assert.Empty(messages);
+
+                // a literal word is 14 samples, one a tick: 0x3F80 is high for 7 and low for 7, then 0xC005 goes high
+                legato_engine engine = Field<legato_engine>(panel, "legatoEng");
+                engine.Start();
+                foreach (ushort word in new ushort[] { 0x8001, 0x8008, 0, 0x3F80, 0xC005 })
+                    Field<Queue<ushort>>(Device(panel), "pending").Enqueue(word);
+                legato_engine.AcqDataClass acq = engine.GetData(0);
+                engine.Stop();
+                Assert.True(acq.StartState(0));
+                Assert.Equal("8L 14H", string.Join(" ", Enumerable.Range(0, acq.InputDataCount(0)).Select(k => acq.InputDataEvent(0, k)).Select(e => e.nsTime + (e.state ? "H" : "L"))));
             }
         }
 
@@ -728,6 +743,11 @@ namespace Tests
                 io.PatternEventsSetRepeat(0);
                 Assert.Equal("0H 15L", Events(io));
                 Assert.Equal(legato_engine.PatternEmptyBehavour.emptyFill, io.PatternEmptyMode());
+
+                // a set frequency past the 10 MHz cap plays the capped square wave, half a period 5 ticks
+                Assert.False(io.SetOutputFreq(20e6));
+                Assert.Equal(1e7, io.OutputFreq());
+                Assert.Equal("0H 5L 10H", Events(io));
             }
         }
 

@@ -1293,7 +1293,7 @@ namespace SyncGraph
 			ctrlTrigPen = new System.Drawing.Pen(System.Drawing.Brushes.Red);
 
 			signals = new SignalCollection();
-			dataBlocksToProcess = new ArrayList();
+			dataBlocksToProcess = ArrayList.Synchronized(new ArrayList());
 
 			lastDataRecievedTime = DateTime.MinValue;
 			latestGlobalNs = 0;

@@ -935,11 +935,11 @@ namespace Modules.Legato
                             }
 
                             ushort theMask = 0x4000;
-                            // A literal word carries 13 samples, bits 12 down to 0, each one 10 ns
-                            // tick; bit 13 only seeds the start state and bit 14 is never read.
+                            // A literal word carries 14 samples, bits 13 down to 0, each one 10 ns
+                            // tick; bit 13 also seeds the start state and bit 14 is never read.
                             // The mask is shifted before use, so the first test is 0x2000 and the
-                            // last is zero, which counts one more tick and compares against false.
-                            for (int sampleBitNdx = 14; sampleBitNdx >= 0; sampleBitNdx--)
+                            // last is 0x0001.
+                            for (int sampleBitNdx = 13; sampleBitNdx >= 0; sampleBitNdx--)
                             {
                                 theMask >>= 1;
                                 sampleState = (rawVal & theMask) == theMask;

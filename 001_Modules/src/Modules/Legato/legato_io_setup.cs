@@ -718,7 +718,7 @@ namespace Modules.Legato
             // The square wave is three events: high at 0, low at half, and high again at a full
             // period. At 10 kHz on a 10 ns base, half is 5000 ticks, so the events fall at 0, 5000
             // and 10000.
-            ulong half = (ulong)Math.Round((double)(1 / theFreq) * 1e9 / ioPatternTimeBaseNs / 2);
+            ulong half = (ulong)Math.Round((double)(1 / ioOutputFreq) * 1e9 / ioPatternTimeBaseNs / 2);
             
             ((IO_interface)this).PatternEventsClear();
             this.PatternEventAdd(0, true);

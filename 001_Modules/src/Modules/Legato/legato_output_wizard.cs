@@ -315,8 +315,8 @@ namespace Modules.Legato
         {
             // The combo order MHz, kHz, Hz is cast straight to FreqBase, so it must match that
             // enum's order.
-            freqBase = (FreqBase)outFreqUnitsCombo.SelectedIndex;
             double val = GetFreqText(freqBase);
+            freqBase = (FreqBase)outFreqUnitsCombo.SelectedIndex;
             SetFreqText(val, freqBase);
         }
 
